@@ -1,0 +1,19 @@
+using UtilsNS = Utils;
+
+namespace Smp2Commands
+{
+	/// <summary>
+	/// Resets the EEPROM with no parameters.
+	/// </summary>
+	public class CommandResetEeprom : Command
+	{
+		public const string				CMD_STR =		"RESET_EEPROM";
+
+		public CommandResetEeprom(
+			int timeout_msec
+			)
+			: base(CMD_STR, timeout_msec)
+		{
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UtilsNS = Utils;
+
+namespace Smp2Commands
+{
+	/// <summary>
+	/// Sends RESET, the same instruction as CommandResetDevice.
+	/// </summary>
+	public class CommandSystemReset : Command
+	{
+		public		const string	CMD_STR =		"RESET";
+
+		public CommandSystemReset(
+			int timeout_msec
+			)
+			: base(CMD_STR, timeout_msec)
+		{
+		}
+	}
+}
