@@ -81,15 +81,14 @@ namespace ProbeSpecs
                     uint gain = 0; 
                     double avg_x = 0, avg_y = 0, avg_z = 0;
                     double noise_x = 0, noise_y = 0, noise_z = 0;
-                    // NumberStyles.AllowDecimalPoint gives no sign, so a negative value written by
-                    // Serialize fails here and the whole record is rejected.
+                    // A leading sign is allowed: offsets written by Serialize can be negative.
                     created = (UInt32.TryParse(tokens[0].Trim(), out gain) &&
-                               Double.TryParse(tokens[1].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_x) && 
-                               Double.TryParse(tokens[2].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_y) && 
-                               Double.TryParse(tokens[3].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_z) &&
-                               Double.TryParse(tokens[4].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_x) &&
-                               Double.TryParse(tokens[5].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_y) &&
-                               Double.TryParse(tokens[6].Trim(), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_z));
+                               Double.TryParse(tokens[1].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_x) && 
+                               Double.TryParse(tokens[2].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_y) && 
+                               Double.TryParse(tokens[3].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out avg_z) &&
+                               Double.TryParse(tokens[4].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_x) &&
+                               Double.TryParse(tokens[5].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_y) &&
+                               Double.TryParse(tokens[6].Trim(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out noise_z));
 
                     if (created) offset = new ProbeOffsetPerGain(gain, avg_x, avg_y, avg_z, noise_x, noise_y, noise_z, Voltage.Unit.milli);
                 }

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Utils;
 using Physics;
-using Physics.Geometry;
+using static Physics.Geometry;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.IO;
 

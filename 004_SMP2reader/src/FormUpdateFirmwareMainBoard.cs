@@ -5,7 +5,7 @@ using System.IO;
 using System.Timers;
 using FileSystem;
 using Firmware;
-using ProbeSpecs.Probes;
+using static ProbeSpecs.Probes;
 using Smp;
 using Utils;
 using SMP2_reader.Properties;

@@ -6,8 +6,8 @@ using System.Drawing;
 using Utils;
 using ProbeSpecs;
 using Physics;
-using Physics.EmData;
-using Physics.Geometry;
+using static Physics.EmData;
+using static Physics.Geometry;
 using SMP2_reader.Properties;
 
 

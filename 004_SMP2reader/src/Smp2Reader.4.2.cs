@@ -12,14 +12,11 @@ using SpreadsheetLight;
 using Firmware;
 using Smp;
 using Physics;
-using Smp.Measuring;
-using Smp.Schedulling;
 using Smp2Commands;
 using Utils;
 using SplashScreen;
 using ProbeSpecs;
 using GuiControls;
-using SMP2.SmpData;
 using PhysicsControls;
 
 using GeoLoc;

@@ -9,7 +9,7 @@ using Microsoft.Win32;
 
 using Smp;
 using ProbeSpecs;
-using ProbeSpecs.Probes;
+using static ProbeSpecs.Probes;
 using Physics;
 using Utils;
 using System.Drawing.Printing;

@@ -10,8 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Smp;
-using Smp.Measurement;
-using Smp.Video;
 using Smp2Controls;
 using GuiControls;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms.DataVisualization.Charting;
 using System.Drawing;
 using Physics;
 using Smp;
-using Smp.Disk;
 using Microsoft.Win32;
 using Utils;
 using Smp2Commands;

@@ -11,7 +11,7 @@ using BatteryIndicator;
 using Network;
 
 using Physics;
-using Physics.Geometry;
+using static Physics.Geometry;
 
 using ProbeSpecs;
 

@@ -15,13 +15,11 @@ using System.Drawing;
 using System.Windows.Forms.DataVisualization.Charting;
 
 using Utils;
-using BravevikFW;
 using GuiControls;
 
 using Physics;
-using Physics.EmData;
-using Physics.Geometry;
-using Physics.Fft;
+using static Physics.EmData;
+using static Physics.Geometry;
 
 using Smp;
 using Smp2Commands;

@@ -4,7 +4,6 @@ using System.Data;
 
 using Utils;
 using Smp2Commands;
-using PlottablePhysics;
 using System.ComponentModel;
 using System.Timers;
 
@@ -769,7 +768,7 @@ namespace Smp
             {
                 if (total_dt == null)
                 {
-                    callback(this, new BackGroundDataGotEventArgs(null));
+                    callback(this, new BackGroundDataGotEventArgs((DataTable)null));
                 }
                 else
                 {

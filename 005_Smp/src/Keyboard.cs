@@ -6,9 +6,11 @@ namespace Smp
     {
         /// <summary>
         /// The numeric values follow declaration order from F1 = 0; only the names returned by
-        /// GetKeyName reach the device.
+        /// GetKeyName reach the device. Clear (dismiss a message) and REMOTE_COMMAND_SCREENSHOT are
+        /// the BACK and PRINTSCREEN keys.
         /// </summary>
-        public enum Key { F1 = 0, F2, F3, F4, LEFT, RIGHT, UP, DOWN, OK, HOME, BACK, PRINTSCREEN, ON_OFF };
+        public enum Key { F1 = 0, F2, F3, F4, LEFT, RIGHT, UP, DOWN, OK, HOME, BACK, PRINTSCREEN, ON_OFF,
+                          Clear = BACK, REMOTE_COMMAND_SCREENSHOT = PRINTSCREEN };
 
         #region Construction
         internal Keyboard(Communications comms)

@@ -3,6 +3,7 @@ using System.Data;
 using System.Globalization;
 using Smp;
 using Smp2Commands;
+using ProbeSpecs;
 using Utils;
 
 

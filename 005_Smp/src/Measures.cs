@@ -44,7 +44,7 @@ namespace Smp
 			is_running = false;	// by default
 
 			ReplyMeasureStatus measure_status;
-			DeviceOpCompleteEventArgs event_args = cmd_ask.RunBlocking();
+			DeviceOperationEventArgs event_args = cmd_ask.RunBlocking();
 			if (event_args.answer.GetTypedResult<ReplyMeasureStatus>(
 				out measure_status))
 			{
@@ -70,7 +70,7 @@ namespace Smp
 				new CommandDeleteMeasure(id, timeout_msec), _comms);
 
 			ReplyDeleteMeasure reply_delete;
-			DeviceOpCompleteEventArgs e = delete_op.RunBlocking();
+			DeviceOperationEventArgs e = delete_op.RunBlocking();
 			if (e.answer.GetTypedResult<ReplyDeleteMeasure>(out reply_delete))
 			{
 				if (reply_delete.measure_id == id)

@@ -8,7 +8,7 @@ using Utils;
 
 using Physics;
 using ProbeSpecs;
-using ProbeSpecs.Probes;
+using static ProbeSpecs.Probes;
 
 namespace Smp
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using ProbeSpecs;
+using Smp2Commands;
 using Utils;
 
 namespace Smp
@@ -69,7 +70,7 @@ namespace Smp
         {
         }
 
-        public QueryOp(string query, int timeout_msec, Communications comms, Type expected_return_type, EventHandler<DataGotEventArgs> callback)
+        public QueryOp(string query, int timeout_msec, Communications comms, Type expected_return_type, EventHandler<DataGotEventArgs> callback = null)
             : this(query, timeout_msec, comms)
         {
             _expected_return_type = expected_return_type;

@@ -20,7 +20,7 @@ namespace Smp
         /// The library delegate is subscribed before the user delegate, so internal state is
         /// updated before the user is notified.
         /// </summary>
-        protected void RunOperationNonBlocking(Smp2Commands.Command cmd, EventHandler<DeviceOperationEventArgs> on_complete_library_delegate, EventHandler<DeviceOperationEventArgs> on_complete_user_delegate)
+        protected void RunOperationNonBlocking(Smp2Commands.Command cmd, EventHandler<DeviceOperationEventArgs> on_complete_library_delegate = null, EventHandler<DeviceOperationEventArgs> on_complete_user_delegate = null)
         {
             // Prepares and subscribes to two callbacks. First one to update internal values and second one that is notifying end of operation
             var op = PrepareOperation(cmd, on_complete_library_delegate, on_complete_user_delegate);

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Xml;
-using PlottablePhysics;
+using Smp2Commands;
 
 namespace Smp
 {

@@ -10,7 +10,7 @@ namespace Smp2Commands
 		public		const string	CMD_STR =		"INFO_SYSTEM";
 
 		public CommandInfoSystem(
-			int 				timeout_msec
+			int 				timeout_msec = 2000
 			)
 			: base(CMD_STR, timeout_msec)
 		{

@@ -8,7 +8,7 @@ namespace Smp2Commands
 	{
 		public		const string	CMD_STR =		"PROBE_DATE";
 			
-		public CommandProbeSetDate(DateTime new_date, int timeout_msec) : base(CMD_STR, timeout_msec)
+		public CommandProbeSetDate(DateTime new_date, int timeout_msec = 2000) : base(CMD_STR, timeout_msec)
 		{
 			// Only the date is sent, e.g. 2000-01-31, with no time part.
 			SetParameter("date", new_date.ToString("yyyy-MM-dd"));

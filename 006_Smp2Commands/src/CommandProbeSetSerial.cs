@@ -10,7 +10,7 @@ namespace Smp2Commands
 		/// <summary>
 		/// The parameter named new_class carries the serial.
 		/// </summary>
-		public CommandProbeSetSerial(string new_class, int timeout_msec) : base(CMD_STR, timeout_msec)
+		public CommandProbeSetSerial(string new_class, int timeout_msec = 2000) : base(CMD_STR, timeout_msec)
 		{
 			SetParameter("serial", new_class);
 		}

@@ -11,7 +11,7 @@ namespace Smp2Commands
 		/// </summary>
 		public CommandSetHwVersion(
 			int 				hw_version,
-			int 				timeout_msec
+			int 				timeout_msec = 2000
 			)
 			: base(CMD_STR, timeout_msec)
 		{

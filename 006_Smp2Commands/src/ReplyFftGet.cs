@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml;
 using GeoLoc;
 using Physics;
-using Physics.Geometry;
+using static Physics.Geometry;
 
 namespace Smp2Commands
 {

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Physics;
-using Physics.Geometry;
-using Physics.Time;
-using Physics.EmData;
+using static Physics.Geometry;
+using static Physics.EmData;
 using System.Xml;
 using ProbeSpecs;
 
@@ -126,7 +125,7 @@ namespace Smp2Commands
     /// <summary>
     /// Class to represent the XML command 'EXP400K_OFFSET_BOARD_SET'
     /// </summary>
-    public class CommandExp400KSetOffsetBoard : Command
+    public class CommandExp400kSetOffsetBoard : Command
     {
         public const string CMD_STR = "EXP400K_OFFSET_BOARD_SET";
 
@@ -137,7 +136,7 @@ namespace Smp2Commands
         /// <param name="y">The y component of the offset board vector.</param>
         /// <param name="z">The z component of the offset board vector.</param>
         /// <param name="timeout_msec">The time out, in millisecond, to get a reply from the probe, once this command was sent.</param>
-        public CommandExp400KSetOffsetBoard(double x, double y, double z, int timeout_msec = 5000) :
+        public CommandExp400kSetOffsetBoard(double x, double y, double z, int timeout_msec = 5000) :
             base(CMD_STR, timeout_msec)
         {
             // The doubles are formatted with the current culture, so the decimal separator sent
@@ -377,7 +376,7 @@ namespace Smp2Commands
         /// </summary>
         /// <param name="state">The sensor input state to be set.</param>
         /// <param name="timeout_msec">The time out, in millisecond, to get a reply from the probe, once this command was sent.</param>
-        public CommandProbeInputSet(Probes.SensorState state, int timeout_msec)
+        public CommandProbeInputSet(Probes.SensorState state, int timeout_msec = 2000)
             : base(CMD_STR, timeout_msec)
         {
             // The device takes 1 for NOT_CONNECTED and 0 for every other state, so any state
@@ -813,7 +812,7 @@ namespace Smp2Commands
     /// <summary>
     /// Parses an XML reply to a particular BEEP command.
     /// </summary>
-    public class ReplyBeep : ReplyResultDefaultConstructor<ReplyDeleteMeasure>
+    public class ReplyBeep : ReplyResultDefaultConstructor<ReplyBeep>
     {
         private const string TAG_NUM_BEEPS = "num_beeps";
 
@@ -864,7 +863,7 @@ namespace Smp2Commands
     /// <summary>
     /// Parses an XML reply to a particular 'SET_FIELD_STATIC_VARIABLE' command.
     /// </summary>
-    public class ReplyFilteringSet : ReplyResultDefaultConstructor<ReplySetField>
+    public class ReplyFilteringSet : ReplyResultDefaultConstructor<ReplyFilteringSet>
     {
         private const string TAG_DESCR = "field_type";
 
@@ -1088,7 +1087,7 @@ namespace Smp2Commands
     /// <summary>
     /// Parses an XML reply to a particular SET_UI_CURSOR command.
     /// </summary>
-    public class ReplySetUiCursor : ReplyResultDefaultConstructor<ReplySetField>
+    public class ReplySetUiCursor : ReplyResultDefaultConstructor<ReplySetUiCursor>
     {
         private const string TAG_BIN = "cursor_bin";
 

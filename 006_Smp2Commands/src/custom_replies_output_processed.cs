@@ -429,11 +429,7 @@ namespace Smp2Commands
 		}
 	}
 
-	/// <summary>
-	/// The generic argument is ReplyExp400kGetFwVersion, not this class, so the base constructor
-	/// fills the tag dictionary only when the reply XML matches that other type.
-	/// </summary>
-	public class ReplyExp400kRecalculateGain : ReplyResultDefaultConstructor<ReplyExp400kGetFwVersion>
+	public class ReplyExp400kRecalculateGain : ReplyResultDefaultConstructor<ReplyExp400kRecalculateGain>
 	{
 		const string TAG_TIME = "recalc_time";
 

@@ -2,8 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ProbeSpecs.Probes;
-using ProbeSpecs.WP15;
+using static ProbeSpecs.Probes;
+using static ProbeSpecs.WP15;
 using Smp;
 using Utils;
 

@@ -8,7 +8,7 @@ using Utils;
 using Firmware;
 using Physics;
 using System.IO;
-using ProbeSpecs.Probes;
+using static ProbeSpecs.Probes;
 
 namespace Smp2Controls
 {

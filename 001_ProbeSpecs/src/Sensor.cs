@@ -1,0 +1,11 @@
+namespace ProbeSpecs
+{
+    /// <summary>
+    /// Sensor kinds and identifiers; declared for the aliases of 004_SMP2reader/src/Smp2Reader.2.cs.
+    /// </summary>
+    public class Sensor
+    {
+        public enum SensorType { }
+        public enum Id { }
+    }
+}
