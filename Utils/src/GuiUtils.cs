@@ -106,6 +106,12 @@ namespace Utils
             SetControlEnabledState(item, true);
         }
 
+        /// <summary>Adds a column with a key, a header text, a width and an alignment.</summary>
+        public static ColumnHeader Add(this ListView.ColumnHeaderCollection columns, string key, string text, int width, HorizontalAlignment textAlign)
+        {
+            return columns.Add(key, text, width, textAlign, -1);
+        }
+
         public static ListView.ListViewItemCollection GetListViewItems(ListView lv)
         {
             return RunOnUI(lv, () => lv.Items, null);
