@@ -482,7 +482,7 @@ namespace SMP2_reader
             line = setHeaderGPS(item, line, column);
 
             // The plain-layout data table starts one row after the header. In the template layout
-            // the data always starts at the fixed data row, on the Data sheet.
+            // the data always starts at the fixed data row, on the report sheet.
             int graphendnumRows = line = line + 1;
             if (Settings.Default.ExportWithTemplate)
             {
@@ -1051,8 +1051,8 @@ namespace SMP2_reader
             int heightGraph = 25,
                 widthGraph = 9;
 
-            // The data sheet must be selected while the chart range is created. In the template
-            // layout this is the Data sheet, not the report.
+            // The data sheet must be selected while the chart range is created. The bundled template
+            // has no "Data" sheet, so that selection fails and the report, which holds the table, stays.
             sl.SelectWorksheet(tabDataName);
             SLChart chart = sl.CreateChart(StartRowIndex, StartColumnIndex, EndRowIndex, EndColumnIndex);
             chart.SetChartType(SpreadsheetLight.Charts.SLColumnChartType.ClusteredColumn);

@@ -276,11 +276,12 @@ namespace SMP2_reader
 
         /// <summary>
         /// Ctrl+Alt+D switches to administration mode. On the live tab with frequency data, Ctrl
-        /// plus an arrow key is sent to the device as a key press.
+        /// plus an arrow key is sent to the device as a key press. Keys are compared by KeyCode,
+        /// without modifiers (Mono's KeyValue keeps the modifier bits).
         /// </summary>
         private void Main_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Alt && e.Control && e.KeyValue == 68) //ctrl + alt + d, DEBUG
+            if (e.Alt && e.Control && (int)e.KeyCode == 68) //ctrl + alt + d, DEBUG
             {
                 _mode = UI.administration;
 
@@ -291,7 +292,7 @@ namespace SMP2_reader
             {
                 if (_answerLastStatus != null && _answerLastStatus.data_type == Probes.DataType.FREQUENTIAL)
                 {
-                    switch (e.KeyValue)
+                    switch ((int)e.KeyCode)
                     {
                         case 37: //arrow left
                             _smp.keyboard.SendKey(Smp.Keyboard.Key.LEFT);
@@ -346,14 +347,14 @@ namespace SMP2_reader
             }
             if (tabControlMain.SelectedTab.Name == "tabPageSnapshots")
             {
-                if (pictureBoxScreenshots.Image != null && (e.Control && e.KeyValue == 67)) //ctrl + c
+                if (pictureBoxScreenshots.Image != null && (e.Control && (int)e.KeyCode == 67)) //ctrl + c
                 {
                     Clipboard.SetImage(pictureBoxScreenshots.Image);
                 }
             }
             if (tabControlMain.SelectedTab.Name == "tabPageMeasurement")
             {
-                if (_ItemMeasureSelectedIndex >= 0 && (e.Control && e.KeyValue == 67)) //ctrl + c
+                if (_ItemMeasureSelectedIndex >= 0 && (e.Control && (int)e.KeyCode == 67)) //ctrl + c
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {

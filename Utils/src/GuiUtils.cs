@@ -15,6 +15,10 @@ namespace Utils
         {
             if (c == null || c.IsDisposed || c.Disposing)
                 return;
+            // A control without a handle (e.g. hidden) is marshalled through its nearest parent that has one,
+            // so its handle is not created on a worker thread (Mono's InvokeRequired only looks at the control).
+            for (Control p = c.Parent; !c.IsHandleCreated && p != null; p = p.Parent)
+                if (p.IsHandleCreated) { c = p; break; }
             if (!c.InvokeRequired)
             {
                 action();

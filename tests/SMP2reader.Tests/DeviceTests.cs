@@ -29,7 +29,6 @@ namespace SMP2reader.Tests
 
         public MeterStandIn()
         {
-            Thread.Sleep(12000);
             // CodeBase, not Location: the runner shadow-copies the test assembly.
             string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(MeterStandIn).Assembly.CodeBase).LocalPath),
                 "../../../../../stubs/Smp2Device/bin/Debug/net10.0/Smp2Device.dll"));

@@ -6,6 +6,8 @@ using System.IO;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 
 [assembly: InternalsVisibleTo("USBClassLibrary")]
 
@@ -21,6 +23,9 @@ namespace RJCP.IO.Ports
         private bool _disposed;
         private int _read_timeout = -1;
         private int _write_timeout = -1;
+        /// <summary>The other end closed the connection: the device went away. The port stays
+        /// closed for use (and cannot be reopened) until the USB watcher has reported the loss.</summary>
+        internal volatile bool device_lost;
 
         public SerialPortStream(string port_name)
         {
@@ -28,12 +33,19 @@ namespace RJCP.IO.Ports
         }
 
         public string PortName { get { return _port_name; } }
-        public bool IsOpen { get { return _stream != null && !_disposed; } }
+        public bool IsOpen { get { return _stream != null && !_disposed && !device_lost; } }
         public bool IsDisposed { get { return _disposed; } }
         public bool PhysicalIsOpen { get { return _client != null; } }
         /// <summary>Large, so a command always goes out in one chunk.</summary>
         public int WriteBufferSize { get { return 131072; } }
-        public int BytesToRead { get { return IsOpen ? _client.Available : 0; } }
+        public int BytesToRead {
+            get {
+                if (!IsOpen) return 0;
+                int available = _client.Available;
+                if (available == 0 && _client.Client.Poll(0, SelectMode.SelectRead)) device_lost = true;
+                return available;
+            }
+        }
         /// <summary>A TCP send returns once the data is queued, so nothing is ever left to write.</summary>
         public int BytesToWrite { get { return 0; } }
 
@@ -47,26 +59,29 @@ namespace RJCP.IO.Ports
             set { _write_timeout = value; ApplyTimeouts(); }
         }
 
-        /// <summary>True once the other end has closed the connection (the device went away).
+        /// <summary>Checks whether the other end has closed the connection (sets device_lost).
         /// Readers hold the port's monitor, so a port busy with a read counts as alive.</summary>
         internal bool PeerClosed {
             get {
-                if (!System.Threading.Monitor.TryEnter(this)) return false;
+                if (!System.Threading.Monitor.TryEnter(this)) return device_lost;
                 try {
-                    if (_client == null) return false;
-                    Socket s = _client.Client;
-                    return s.Poll(0, SelectMode.SelectRead) && s.Available == 0;
+                    if (_client != null && !device_lost) {
+                        Socket s = _client.Client;
+                        device_lost = s.Poll(0, SelectMode.SelectRead) && s.Available == 0;
+                    }
                 } catch {
-                    return true;
+                    device_lost = true;
                 } finally {
                     System.Threading.Monitor.Exit(this);
                 }
+                return device_lost;
             }
         }
 
         public void Open()
         {
             if (_disposed) throw new ObjectDisposedException(_port_name);
+            if (device_lost) throw new IOException("Device removed: " + _port_name);
             if (IsOpen) throw new InvalidOperationException("Port already open: " + _port_name);
             int sep = _port_name.LastIndexOf(':');
             var client = new TcpClient();
@@ -133,10 +148,13 @@ namespace RJCP.IO.Ports
             if (!IsOpen) throw new InvalidOperationException("Port not open: " + _port_name);
             if (count == 0) return 0;
             try {
-                return _stream.Read(buffer, offset, count);
+                int n = _stream.Read(buffer, offset, count);
+                if (n == 0) device_lost = true;
+                return n;
             } catch (IOException ex) {
                 var sock_ex = ex.InnerException as SocketException;
                 if (sock_ex != null && sock_ex.SocketErrorCode == SocketError.TimedOut) return 0;
+                device_lost = true;
                 throw;
             }
         }
@@ -144,7 +162,33 @@ namespace RJCP.IO.Ports
         public override void Write(byte[] buffer, int offset, int count)
         {
             if (!IsOpen) throw new InvalidOperationException("Port not open: " + _port_name);
-            _stream.Write(buffer, offset, count);
+            try {
+                _stream.Write(buffer, offset, count);
+            } catch (IOException) {
+                device_lost = true;
+                throw;
+            }
+        }
+
+        /// <summary>Writes on a pool thread; a failure is thrown by EndWrite, never by BeginWrite.</summary>
+        public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, AsyncCallback callback, object state)
+        {
+            var done = new TaskCompletionSource<bool>(state);
+            ThreadPool.QueueUserWorkItem(delegate {
+                try {
+                    Write(buffer, offset, count);
+                    done.SetResult(true);
+                } catch (Exception ex) {
+                    done.SetException(ex);
+                }
+                if (callback != null) callback(done.Task);
+            });
+            return done.Task;
+        }
+
+        public override void EndWrite(IAsyncResult result)
+        {
+            ((Task<bool>)result).GetAwaiter().GetResult();
         }
 
         public override void Flush()
@@ -160,7 +204,8 @@ namespace RJCP.IO.Ports
         }
 
         public override bool CanRead { get { return IsOpen; } }
-        public override bool CanWrite { get { return IsOpen; } }
+        /// <summary>An opened port takes write requests even after the device is lost: the write itself then fails.</summary>
+        public override bool CanWrite { get { return _stream != null && !_disposed; } }
         public override bool CanSeek { get { return false; } }
         public override long Length { get { throw new NotSupportedException(); } }
         public override long Position {

@@ -614,7 +614,7 @@ namespace Smp2Device
              .Open("peak").T("t", R6(m.Peak)).T("x", R6(m.Peak * m.Dir[0])).T("y", R6(m.Peak * m.Dir[1])).T("z", R6(m.Peak * m.Dir[2])).Close("peak")
              .T("cursor_hz", R6(_cursorBin * _span * 1000.0 / LiveBins))
              .Open("probe").T("overrange", m.Overrange).T("gain_changed", GainChanged(m)).Close("probe")
-             .Open("fft").T("axis", a).Open("span_hz").T("start", 0).T("end", _span * 1000L).Close("span_hz")
+             .Open("fft").T("axis", a).Open("span_hz").T("start", 0).T("end", _span * 1000L * (LiveBins - 1) / LiveBins).Close("span_hz")   // the last bin's frequency
              .T("bins", string.Join(";", bins.Select(Reply.Fx))).Close("fft")
              .T("sys_tick", NextTick());
             return r.Done();

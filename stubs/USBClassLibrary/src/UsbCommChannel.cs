@@ -61,7 +61,7 @@ namespace USBClassLibrary
         public void HandleAttachment()
         {
             foreach (var device in _devices) {
-                if (!device.port.IsOpen) device.present = UsbClass.EndpointAccepts(device.name);
+                if (!device.port.PhysicalIsOpen) device.present = !device.port.device_lost && UsbClass.EndpointAccepts(device.name);
             }
             ReloadDevices();
             if (is_attached) {
@@ -79,23 +79,28 @@ namespace USBClassLibrary
         }
 
         /// <summary>One watcher pass: an open port is present while its connection lives,
-        /// a closed one while its endpoint accepts connections.</summary>
+        /// a closed one while its endpoint accepts connections. A lost device is reported
+        /// (NoLongerAvailable) before its port can be opened again.</summary>
         internal void Poll()
         {
             if (!_monitoring) return;
             bool arrived = false;
             foreach (var device in _devices) {
-                bool present = device.port.IsOpen ? !device.port.PeerClosed : UsbClass.EndpointAccepts(device.name);
-                if (present == device.present) continue;
-                device.present = present;
-                if (present) {
+                var port = device.port;
+                bool present = port.PhysicalIsOpen ? !port.PeerClosed : !port.device_lost && UsbClass.EndpointAccepts(device.name);
+                if (present && !device.present) {
+                    device.present = true;
                     arrived = true;
-                } else {
+                } else if (!present && device.present) {
+                    device.present = false;
                     lock (_virtual_serial_ports) {
                         _virtual_serial_ports.Remove(device);
                     }
                     device.RaiseNoLongerAvailable();
+                }
+                if (!present) {
                     device.SafelyClose();
+                    port.device_lost = false;
                 }
             }
             if (arrived) {

@@ -1,7 +1,8 @@
 #!/usr/bin/env python3
 # Writes the plainest Excel export template the SMP2 reader needs (template/Template_SMP2.xlsx next to
-# the exe): the sheet "Report" (active; the export fills it from row 8, column B) and the sheet "Data"
-# (the template layout's chart source). Usage: python3 make_template.py [OUT.xlsx]
+# the exe): one sheet "Report" (the export fills it from row 8, column B, its table from row 80). No
+# "Data" sheet: the export's SelectWorksheet("Data") then fails and the chart reads the report's table.
+# Usage: python3 make_template.py [OUT.xlsx]
 import sys, zipfile
 
 NS = 'xmlns="http://schemas.openxmlformats.org/spreadsheetml/2006/main"'
@@ -21,20 +22,17 @@ parts = {
         '<Default Extension="xml" ContentType="application/xml"/>'
         '<Override PartName="/xl/workbook.xml" ContentType="%s.sheet.main+xml"/>'
         '<Override PartName="/xl/worksheets/sheet1.xml" ContentType="%s.worksheet+xml"/>'
-        '<Override PartName="/xl/worksheets/sheet2.xml" ContentType="%s.worksheet+xml"/>'
-        '<Override PartName="/xl/styles.xml" ContentType="%s.styles+xml"/></Types>' % (CT, CT, CT, CT),
+        '<Override PartName="/xl/styles.xml" ContentType="%s.styles+xml"/></Types>' % (CT, CT, CT),
     '_rels/.rels': HEAD + '<Relationships xmlns="http://schemas.openxmlformats.org/package/2006/relationships">'
         '<Relationship Id="rId1" Type="%s/officeDocument" Target="xl/workbook.xml"/></Relationships>' % REL,
     'xl/workbook.xml': HEAD + '<workbook %s %s><bookViews><workbookView activeTab="0"/></bookViews><sheets>'
-        '<sheet name="Report" sheetId="1" r:id="rId1"/><sheet name="Data" sheetId="2" r:id="rId2"/>'
+        '<sheet name="Report" sheetId="1" r:id="rId1"/>'
         '</sheets></workbook>' % (NS, RNS),
     'xl/_rels/workbook.xml.rels': HEAD + '<Relationships xmlns="http://schemas.openxmlformats.org/package/2006/relationships">'
         '<Relationship Id="rId1" Type="%s/worksheet" Target="worksheets/sheet1.xml"/>'
-        '<Relationship Id="rId2" Type="%s/worksheet" Target="worksheets/sheet2.xml"/>'
-        '<Relationship Id="rId3" Type="%s/styles" Target="styles.xml"/></Relationships>' % (REL, REL, REL),
+        '<Relationship Id="rId2" Type="%s/styles" Target="styles.xml"/></Relationships>' % (REL, REL),
     'xl/worksheets/sheet1.xml': sheet(True, '<cols><col min="2" max="2" width="22" customWidth="1"/>'
                                             '<col min="3" max="3" width="20" customWidth="1"/></cols>'),
-    'xl/worksheets/sheet2.xml': sheet(False, ''),
     'xl/styles.xml': HEAD + '<styleSheet %s><fonts count="1"><font><sz val="11"/><name val="Calibri"/></font></fonts>'
         '<fills count="2"><fill><patternFill patternType="none"/></fill><fill><patternFill patternType="gray125"/></fill></fills>'
         '<borders count="1"><border><left/><right/><top/><bottom/><diagonal/></border></borders>'

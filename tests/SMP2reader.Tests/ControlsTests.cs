@@ -1,0 +1,171 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using ProbeSpecs;
+using Smp;
+using Smp2Commands;
+using Smp2Controls;
+using Xunit;
+
+namespace SMP2reader.Tests
+{
+    /// <summary>
+    /// The meter stand-in with a WP15 (DC, tri-axial) probe, the one probe the live-tab zero button
+    /// serves, and SMP2 connected to it. Killed at the end.
+    /// </summary>
+    public sealed class Wp15MeterStandIn : IDisposable
+    {
+        public readonly SMP2 smp;
+        private readonly Process _process;
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "smp2dev_" + Guid.NewGuid().ToString("N"));
+
+        public Wp15MeterStandIn()
+        {
+            string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Wp15MeterStandIn).Assembly.CodeBase).LocalPath),
+                "../../../../../stubs/Smp2Device/bin/Debug/net10.0/Smp2Device.dll"));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + Path.Combine(_root, "card")
+                + "\" --probe 22WP150123") { UseShellExecute = false, RedirectStandardOutput = true });
+            ControlsTests.WaitFor(() => { using (var c = new TcpClient()) { try { c.Connect(IPAddress.Loopback, port); return true; } catch (SocketException) { return false; } } },
+                30000, "stand-in did not start");
+            Environment.SetEnvironmentVariable("USB_VIRTUAL_COM_PORTS", "1FC9:807B=127.0.0.1:" + port);
+            Directory.CreateDirectory(Path.Combine(_root, "local"));
+            smp = new SMP2(Path.Combine(_root, "local"));
+            ControlsTests.WaitFor(() => smp.comms.is_connected && smp.system.info_is_valid && smp.probe.info_is_valid, 20000, "no connection");
+        }
+
+        public void Dispose()
+        {
+            if (smp != null) smp.comms.Disable();
+            try { _process.Kill(); _process.WaitForExit(5000); } catch (InvalidOperationException) { }
+            try { Directory.Delete(_root, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>The 007 controls and the measurement validator (005) against the meter stand-in.</summary>
+    public class ControlsTests : IClassFixture<Wp15MeterStandIn>
+    {
+        private readonly SMP2 smp;
+
+        public ControlsTests(Wp15MeterStandIn meter) { smp = meter.smp; }
+
+        internal static void WaitFor(Func<bool> condition, int timeout_msec, string what)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(sw.ElapsedMilliseconds < timeout_msec, what);
+                Thread.Sleep(100);
+            }
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private class ZeroButton : ButtonAutozeroWphDc
+        {
+            public ZeroButton(SMP2 smp) : base(smp) { }
+            public void UserClick() { OnClick(EventArgs.Empty); }
+        }
+
+        [Fact]
+        public void ZeroButton_ColourAndStateFollowOffsetStatus_ThroughAZeroRun()
+        {
+            var button = new ZeroButton(smp);
+            var seen = new System.Collections.Concurrent.ConcurrentQueue<WP15.OffsetStatus>();
+            button.OnNewOffsetStatus += seen.Enqueue;
+            // Not zeroed yet: the probe reports PENDING, shown yellow and clickable.
+            WaitFor(() => button.zero_status == WP15.OffsetStatus.Unknown && button.BackColor == Color.LightYellow, 10000, "no PENDING status");
+            Assert.True(button.Visible && button.Enabled);
+
+            button.UserClick();
+            WaitFor(() => button.BackColor == Color.Orange, 5000, "no running colour");
+            Assert.False(button.Enabled);
+            WaitFor(() => button.zero_status == WP15.OffsetStatus.Valid && button.BackColor == Color.LightGreen, 15000, "zero did not end");
+            Assert.True(button.Enabled);
+            Assert.Equal(new[] { WP15.OffsetStatus.Unknown, WP15.OffsetStatus.Busy, WP15.OffsetStatus.Valid }, seen.Distinct().ToArray());
+        }
+
+        [Fact]
+        public void ProbeControls_FollowDeviceAndProbeFeatures()
+        {
+            // Without a device the offset control offers nothing.
+            Assert.False(Find<Button>(new ControlProbeOffset(), "buttonProbeOffsetRead").Enabled);
+
+            var offset = new ControlProbeOffset();
+            offset.SetCulture(new CultureInfo("de-DE"));
+            offset.SetDevice(smp);
+            Assert.True(Find<Button>(offset, "buttonProbeOffsetRead").Enabled);
+            smp.probe.OffsetRead();
+            TextBox text = Find<TextBox>(offset, "textBoxProbeOffset");
+            WaitFor(() => text.Text.Length > 0, 10000, "no offset shown");
+            // Decimal points from the probe are shown with the user's separator.
+            Assert.Contains(",", text.Text);
+            Assert.DoesNotContain(".", text.Text);
+
+            // A WP15 has no broadband autozero; max/min reset shows only in max/min mode.
+            var broadband = new ButtonAutozeroBroadband(smp);
+            var reset = new ButtonResetMaxHold(smp);
+            WaitFor(() => !reset.Visible, 5000, "reset shown outside max/min mode");
+            Assert.False(broadband.Enabled);
+            Assert.Equal(Color.LightGray, broadband.BackColor);
+        }
+
+        [Fact]
+        public void SensorInput_ShowsTheInputTheProbeAccepted()
+        {
+            var input = new ControlProbeInput(smp);
+            RadioButton connected = Find<RadioButton>(input, "radioButtonConnected");
+            RadioButton not_connected = Find<RadioButton>(input, "radioButtonNotConnected");
+            Assert.False(connected.Checked || not_connected.Checked);          // unknown until set
+            Probes.SensorState changed = Probes.SensorState.UNDEFINED;
+            input.OnSensorInputChanged += s => changed = s;
+
+            not_connected.PerformClick();
+            Assert.Equal(Probes.SensorState.NOT_CONNECTED, changed);
+            Assert.True(not_connected.Checked && !connected.Checked);
+        }
+
+        private bool Query(string sql)
+        {
+            return new QueryOp(sql, 5000, smp.comms).RunBlocking().is_success;
+        }
+
+        [Fact]
+        public void Validator_PassesACoherentMeasurement_AndFlagsInconsistentSamples()
+        {
+            Assert.True(new DeviceOperation(new CommandMeasureStart(10000, "coherence"), smp.comms).RunBlocking().is_success);
+            Thread.Sleep(4500);
+            Assert.True(new DeviceOperation(new CommandMeasureStop(3000), smp.comms).RunBlocking().is_success);
+            long id;
+            Assert.True(smp.user_data.measures.GetLastMeasureIdBlocking(out id));
+
+            var good = new MeasureValidator(id, smp);
+            good.CheckMeasureDataValidy();
+            Assert.True(good.report_ready);
+            Assert.True(good.report.error_flags.Count == 0, good.report.ToString());
+
+            // First sample: total no longer the length of its axes. Last sample: linked to a GPS
+            // fix although the statistics count none.
+            const string samples = "FROM Samples WHERE meas_id = (SELECT MAX(id) FROM Measures))";
+            Assert.True(Query("UPDATE Samples SET x = x * 2 WHERE id = (SELECT MIN(id) " + samples));
+            Assert.True(Query("UPDATE Samples SET gps_id = 1 WHERE id = (SELECT MAX(id) " + samples));
+            var bad = new MeasureValidator(id, smp);
+            bad.CheckMeasureDataValidy();
+            Assert.Equal(1, bad.report.CountItem(MeasureCoherenceReport.Flags.SampleInconsistentRmsDataDetected));
+            Assert.True(bad.report.ItemReported(MeasureCoherenceReport.Flags.SampleWithGpsWhenStatsSayNoGpsAvailable), bad.report.ToString());
+        }
+    }
+}
