@@ -664,7 +664,9 @@ namespace SMP2_reader
             checkedListBoxFFTAxes.SetItemChecked(2, SMP2_reader.Properties.Settings.Default.FFTChartY);
             checkedListBoxFFTAxes.SetItemChecked(3, SMP2_reader.Properties.Settings.Default.FFTChartZ);
             checkedListBoxFFTAxes.SetSelected(0, SMP2_reader.Properties.Settings.Default.FFTChartTotal);
-            
+            // .NET raises SelectedIndexChanged on every SetSelected, Mono only on a change: the
+            // new series take the checked choice either way.
+            checkedListBoxFFTAxes_SelectedIndexChanged(checkedListBoxFFTAxes, EventArgs.Empty);
         }
         private void FillSampleHeaderSafe()
         {

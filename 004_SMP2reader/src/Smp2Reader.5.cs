@@ -68,6 +68,8 @@ namespace SMP2_reader
 
         private void GUI_HideTabPageControlCenter()
         {
+            // Mono's TabControl keeps a removed selected last page's index and then fails to paint.
+            tabControlMain.SelectedIndex = 0;
             tabControlMain.TabPages.Remove(tabPageControlCenter);
             _my_hidden_tabs.Add(tabPageControlCenter);
             GUI_cleanControlCenterTabPage();
@@ -420,8 +422,9 @@ namespace SMP2_reader
                     true
                 };
                 // The script receives longitude before latitude, then zoom and a flag, in the
-                // order listed in scriptArgs.
-                webBrowserControlCenter.Document.InvokeScript("codeLocation", scriptArgs);
+                // order listed in scriptArgs. Document is null until the browser has loaded a page.
+                if (webBrowserControlCenter.Document != null)
+                    webBrowserControlCenter.Document.InvokeScript("codeLocation", scriptArgs);
             }
         }
 

@@ -337,8 +337,9 @@ namespace SMP2_reader
                                 Bitmap bitmap;
                                 if (ImageManipulation.CreateOneImageFromMany(v, ImageManipulation.ImageStacking.Vertically, 20, out bitmap))
                                 {
+                                    // Not disposed: Mono's clipboard keeps the bitmap itself and reads it when
+                                    // another program pastes.
                                     Clipboard.SetImage(bitmap);
-                                    bitmap.Dispose();
                                 }
                             }
                             break;

@@ -625,9 +625,8 @@ namespace SMP2_reader {
 				GuiUtils.ShowControl(this.groupBoxLiveField);
 				GuiUtils.SetControlEnabledState(this.groupBoxLiveField, !answer.is_logging);
 
-				// The units listed here highlight the H button, and any other unit highlights E.
+				// The H units listed here highlight the H button, and any other unit highlights E.
 				switch (_unitsDisplayedOnSMP) {
-					case Physics.FieldUnits.Units.V_per_m:
 					case Physics.FieldUnits.Units.A_per_m:
 					case Physics.FieldUnits.Units.micro_Tesla:
 					case Physics.FieldUnits.Units.nano_Tesla:

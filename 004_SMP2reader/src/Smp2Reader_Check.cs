@@ -364,10 +364,11 @@ namespace SMP2_reader
                 Utils.GuiUtils.SetSelectedTab(tabControlMain, tabControlMain.TabPages[0]);
 
                 // The loop compares ids as text and selects only the first match, then hands the
-                // row index to the UI thread to load it.
+                // row index to the UI thread to load it. The tab change may have started a reload:
+                // its "Loading ..." lines carry no Tag and match nothing.
                 foreach (ListViewItem aux in Utils.GuiUtils.GetListViewItems(listViewMeasurement))
                 {
-                    if (infoListViewMeasurement.getMeasId(aux).ToString() == event_args.result_string)
+                    if (aux.Tag != null && infoListViewMeasurement.getMeasId(aux).ToString() == event_args.result_string)
                     {
                         aux.Selected = true;
                         Utils.GuiUtils.CallMethodThatUpdatesControlUI(tabControlMain, this.listViewMeasurementSelectLine, aux.Index);

@@ -111,10 +111,12 @@ namespace Smp2Controls
                 // false, so SetUi hides the button.
                 zero_status = status;
                 _zero_status_valid = status_valid;
+                // Released before SetUi, which waits for the UI thread: a status request made
+                // meanwhile (probe info arriving) is then not skipped.
+                _getting_status = false;
                 // SetUi runs on this worker thread, so it relies on GuiUtils to apply changes to
                 // the control.
                 SetUi();
-                _getting_status = false;
             }
         }
         private void OnRetryGetZeroStatus(object sender, System.Timers.ElapsedEventArgs e)

@@ -115,12 +115,23 @@ namespace SMP2reader.Tests
             Assert.Contains(",", text.Text);
             Assert.DoesNotContain(".", text.Text);
 
-            // A WP15 has no broadband autozero; max/min reset shows only in max/min mode.
+            // A WP15 has no broadband autozero.
             var broadband = new ButtonAutozeroBroadband(smp);
+            WaitFor(() => broadband.BackColor == Color.LightGray, 5000, "autozero offered");
+            Assert.False(broadband.Enabled);
+
+            // The max/min reset shows only while the meter is in its max/min view (keypad F4).
             var reset = new ButtonResetMaxHold(smp);
             WaitFor(() => !reset.Visible, 5000, "reset shown outside max/min mode");
-            Assert.False(broadband.Enabled);
-            Assert.Equal(Color.LightGray, broadband.BackColor);
+            try
+            {
+                smp.keyboard.SendKey(Keyboard.Key.F4, (s, e) => smp.probe.GetMeasurementStatus());
+                WaitFor(() => reset.Visible, 5000, "reset hidden in max/min mode");
+            }
+            finally
+            {
+                smp.probe.SetDataTypeBlocking(Probes.DataType.TIME);
+            }
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace Smp2Device
         // Wire codes of the PC's enums (FieldUnits.Units, EmData.Field, Probes.DataType, EmData.Filtering, Limit.Id, Probes.AvgType).
         public const int UNIT_E = 0, UNIT_H = 2;                 // V/m, µT: the units the values are given in
         public const int FIELD_E = 0, FIELD_H = 1;
-        public const int DT_FFT = 1, DT_TIME = 3, DT_FREQLOG = 4;
+        public const int DT_FFT = 1, DT_TIME = 3, DT_FREQLOG = 4, DT_MAXMIN = 5;
         public static readonly string[] Filterings = { "GND", "STATIC", "VARIABLE", "STATIC_VARIABLE" };
         static readonly Dictionary<string, int> LimitIds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) {
             { "NONE", 0 }, { "PUBLIC", 1 }, { "AccessPublic", 1 }, { "LOW", 1 }, { "WORKERS", 2 }, { "AccessWorkers", 2 }, { "HIGH", 2 },
@@ -455,7 +455,8 @@ namespace Smp2Device
                 case "RIGHT": _cursorBin = Math.Min(LiveBins - 1, _cursorBin + 1); break;
                 case "UP": _menu = (_menu + 3) % 4; break;
                 case "DOWN": _menu = (_menu + 1) % 4; break;
-                case "F1": case "F2": case "F3": case "F4": _page = key[1] - '1'; break;
+                case "F1": case "F2": case "F3": _page = key[1] - '1'; break;
+                case "F4": _page = 3; _dataType = DT_MAXMIN; break;   // page 4: the max/min view, chosen only on the keypad
                 case "OK": _page = _menu; break;
                 case "HOME": case "BACK": _menu = 0; _page = 0; break;
                 case "PRINTSCREEN": SaveScreenshot(); break;
@@ -642,7 +643,7 @@ namespace Smp2Device
                 + " sampling_mode, sw_ref_limit_use_low, sw_ref_limit_value, sw_ref_limit_inst_val, correction_on, is_fast_rms, field_type,"
                 + " sw_ref_limit_value_converted, sw_ref_level_unit) VALUES (@p0,@p1,0,@p2,@p3,@p4,@p5,@p6,0,@p7,@p8,@p9,@p10,@p11,0,@p12,@p13,-1,"
                 + "@p14,0,@p15,@p16,0,0,@p17,@p15,@p8)",
-                "", now, (long)_avgInterval, _avgType, _logInterval, _dataType, _field, _refLimit, Unit, _probeId, _filter, _span,
+                "", now, (long)_avgInterval, _avgType, _logInterval, _dataType, _field, _refLimit, Unit, _probeId, _filter, _span * 1000L,   // stored in Hz: the reader scales its chart and f by it
                 _gainLevel < 0 ? 2 : _gainLevel, _gainLevel, _samplingMode, LimitValue(_field), R6(LimitValue(_field) * Math.Sqrt(2)), _filtering);
             _db.Exec("UPDATE Measures SET name = @p1 WHERE id = @p0", _measId, string.IsNullOrEmpty(name) ? "MEAS" + _measId.ToString("0000") : name);
             _db.Exec("UPDATE Probes SET measure_count = measure_count + 1 WHERE id = @p0", _probeId);
@@ -659,7 +660,7 @@ namespace Smp2Device
         }
 
         /// <summary>Periodic work: one Samples row per log interval while logging (spectrum measurements: one
-        /// row per bin with f = Hz and a summary row with f = -1), battery, device-on time.</summary>
+        /// row per bin with f = Hz and a summary row with f = -1; FFT: one spectrum, then logging stops), battery, device-on time.</summary>
         public void Tick()
         {
             DateTime now = DateTime.Now;     // the log schedule runs on real time, the samples carry the device clock
@@ -672,13 +673,14 @@ namespace Smp2Device
                     {
                         DateTime at = _logNext + _clockOffset;
                         var m = Model(at);
-                        if (_dataType != DT_TIME)
+                        if (_dataType == DT_FFT || _dataType == DT_FREQLOG)
                         {
                             double[] bins = Spectrum(m, -1, LogBins);
                             for (int k = 0; k < bins.Length; k++)
                                 AddSample(m.Dir, bins[k], bins[k], k * _span * 1000.0 / LogBins, bins[k] * Math.Sqrt(2));
                         }
                         AddSample(m.Dir, m.Total, Average(at), _dataType == DT_TIME ? 0 : -1, m.Peak);
+                        if (_dataType == DT_FFT) StopLogging("spectrum saved");   // an FFT measurement holds one spectrum
                         _logNext = _logNext.AddSeconds(_logInterval);
                     }
                 }

@@ -326,14 +326,15 @@ namespace Smp2Device
             return fb;
         }
 
-        /// <summary>PRINTSCREEN: the screen as CAPTURES/Snnnnnnn.BMP (24-bit, upright) with its Snapshots row.</summary>
+        /// <summary>PRINTSCREEN: the screen as CAPTURES/Snnnnnnn.BMP with its Snapshots row: 24-bit, stored as the
+        /// meter does (the reader swaps BGR to RGB and turns it upright with Rotate90FlipX, a transpose).</summary>
         void SaveScreenshot()
         {
             ushort[] fb = Render();
             long id = _db.Insert("INSERT INTO Snapshots (sample_id, date_taken, file_name) VALUES (@p0, @p1, '')", _logging ? _lastSampleId : 0, Now);
             string name = "CAPTURES/S" + id.ToString("0000000") + ".BMP";
             _db.Exec("UPDATE Snapshots SET file_name = @p1 WHERE id = @p0", id, name);
-            const int w = 272, h = 480, rowBytes = w * 3;
+            const int w = 480, h = 272, rowBytes = w * 3;
             var bmp = new byte[54 + rowBytes * h];
             Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
             BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
@@ -347,11 +348,11 @@ namespace Smp2Device
             for (int py = 0; py < h; py++)
                 for (int px = 0; px < w; px++)
                 {
-                    ushort c = fb[py + (271 - px) * Screen.Width];
+                    ushort c = fb[px + (271 - py) * Screen.Width];
                     int at = 54 + (h - 1 - py) * rowBytes + px * 3;
-                    bmp[at] = (byte)((c >> 10 & 31) << 3);
+                    bmp[at] = (byte)((c & 31) << 3);
                     bmp[at + 1] = (byte)((c >> 5 & 31) << 3);
-                    bmp[at + 2] = (byte)((c & 31) << 3);
+                    bmp[at + 2] = (byte)((c >> 10 & 31) << 3);
                 }
             string local = Map(name);
             Directory.CreateDirectory(Path.GetDirectoryName(local));
