@@ -64,6 +64,7 @@ namespace SMP2_reader
             {
                 var reader = new StreamReader(WebRequest.Create(Properties.Settings.Default.Control_server_path).GetResponse().GetResponseStream());
                 string ret = reader.ReadToEnd();
+                reader.Close();
                 if (ret.Contains("NO DATA RECEIVED"))
                     return 2;
                 if (ret.Contains("User validation error"))

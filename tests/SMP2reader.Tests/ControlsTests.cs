@@ -2,10 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using ProbeSpecs;
@@ -16,42 +13,6 @@ using Xunit;
 
 namespace SMP2reader.Tests
 {
-    /// <summary>
-    /// The meter stand-in with a WP15 (DC, tri-axial) probe, the one probe the live-tab zero button
-    /// serves, and SMP2 connected to it. Killed at the end.
-    /// </summary>
-    public sealed class Wp15MeterStandIn : IDisposable
-    {
-        public readonly SMP2 smp;
-        private readonly Process _process;
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "smp2dev_" + Guid.NewGuid().ToString("N"));
-
-        public Wp15MeterStandIn()
-        {
-            string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Wp15MeterStandIn).Assembly.CodeBase).LocalPath),
-                "../../../../../stubs/Smp2Device/bin/Debug/net10.0/Smp2Device.dll"));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + Path.Combine(_root, "card")
-                + "\" --probe 22WP150123") { UseShellExecute = false, RedirectStandardOutput = true });
-            ControlsTests.WaitFor(() => { using (var c = new TcpClient()) { try { c.Connect(IPAddress.Loopback, port); return true; } catch (SocketException) { return false; } } },
-                30000, "stand-in did not start");
-            Environment.SetEnvironmentVariable("USB_VIRTUAL_COM_PORTS", "1FC9:807B=127.0.0.1:" + port);
-            Directory.CreateDirectory(Path.Combine(_root, "local"));
-            smp = new SMP2(Path.Combine(_root, "local"));
-            ControlsTests.WaitFor(() => smp.comms.is_connected && smp.system.info_is_valid && smp.probe.info_is_valid, 20000, "no connection");
-        }
-
-        public void Dispose()
-        {
-            if (smp != null) smp.comms.Disable();
-            try { _process.Kill(); _process.WaitForExit(5000); } catch (InvalidOperationException) { }
-            try { Directory.Delete(_root, true); } catch (IOException) { }
-        }
-    }
-
     /// <summary>The 007 controls and the measurement validator (005) against the meter stand-in.</summary>
     public class ControlsTests : IClassFixture<Wp15MeterStandIn>
     {

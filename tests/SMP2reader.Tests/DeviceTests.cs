@@ -17,9 +17,10 @@ namespace SMP2reader.Tests
 {
     /// <summary>
     /// The meter stand-in (stubs/Smp2Device, built by the solution) on a free loopback port with a
-    /// fresh data folder, and SMP2 created on it as the program does. Killed at the end.
+    /// fresh data folder, and SMP2 created on it as the program does, its device and probe info loaded.
+    /// Killed at the end.
     /// </summary>
-    public sealed class MeterStandIn : IDisposable
+    public class MeterStandIn : IDisposable
     {
         public readonly int port;
         public readonly string data_dir, local_dir;
@@ -27,7 +28,10 @@ namespace SMP2reader.Tests
         private readonly Process _process;
         private readonly StringBuilder _output = new StringBuilder();
 
-        public MeterStandIn()
+        public MeterStandIn() : this(null) { }
+
+        /// <param name="probe">Serial of the probe the stand-in has connected; null: its default.</param>
+        protected MeterStandIn(string probe)
         {
             // CodeBase, not Location: the runner shadow-copies the test assembly.
             string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(MeterStandIn).Assembly.CodeBase).LocalPath),
@@ -43,7 +47,7 @@ namespace SMP2reader.Tests
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data_dir + "\"") {
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data_dir + "\"" + (probe == null ? "" : " --probe " + probe)) {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             _process = Process.Start(info);
             _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
@@ -63,6 +67,11 @@ namespace SMP2reader.Tests
                 smp.comms.OnConnectionStateChanged += (s, e) => { if (e.conn_status == ConnectionEventArgs.Status.Connected) connected.Set(); };
                 Assert.True(connected.WaitOne(15000) || smp.comms.is_connected, "no connection: " + output);
                 Assert.Equal("127.0.0.1:" + port, smp.comms.com_port_name);
+                var loading = Stopwatch.StartNew();
+                while (!smp.system.info_is_valid || !smp.probe.info_is_valid) {
+                    Assert.True(loading.ElapsedMilliseconds < 20000, "device or probe info not loaded: " + output);
+                    Thread.Sleep(100);
+                }
             } catch {
                 Dispose();                                            // xunit does not dispose a fixture whose constructor threw
                 throw;
@@ -84,6 +93,12 @@ namespace SMP2reader.Tests
             try { if (!_process.HasExited) { _process.Kill(); _process.WaitForExit(5000); } } catch (InvalidOperationException) { }
             try { Directory.Delete(Path.GetDirectoryName(data_dir), true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
+    }
+
+    /// <summary>The stand-in with a WP15 (DC, tri-axial) probe, the one probe the live-tab zero button serves.</summary>
+    public class Wp15MeterStandIn : MeterStandIn
+    {
+        public Wp15MeterStandIn() : base("22WP150123") { }
     }
 
     /// <summary>The program's device classes (005, 006) against the meter stand-in.</summary>

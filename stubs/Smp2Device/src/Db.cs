@@ -170,7 +170,8 @@ CREATE TABLE IF NOT EXISTS MeasureProfile (id INTEGER PRIMARY KEY AUTOINCREMENT,
         }
 
         /// <summary>Statistics of one measurement from its stored samples (spectrum measurements: the
-        /// f = -1 summary rows); the MeasureStats row is rewritten. Null when the measure has no samples.</summary>
+        /// f = -1 summary rows); the MeasureStats row is rewritten. Null when the measure has no samples.
+        /// There is no GPS: count 0 and ids -1, the PC's "no GPS" state.</summary>
         public object[] Stats(long measId, double limitValue)
         {
             var all = Rows("SELECT COUNT(*), MIN(id) FROM Samples WHERE meas_id = @p0", measId)[0];
@@ -182,7 +183,7 @@ CREATE TABLE IF NOT EXISTS MeasureProfile (id INTEGER PRIMARY KEY AUTOINCREMENT,
             double pc = limitValue > 0 ? Device.R6(100.0 * rmsMax / limitValue) : -1;
             Exec("DELETE FROM MeasureStats WHERE meas_id = @p0", measId);
             Exec("INSERT INTO MeasureStats (meas_id, rms_max, rms_min, rms_avg_max, p_max, p_min, limit_instant_max_pc, gps_count,"
-                + " gps_lowest_id, gps_best_sample_id, sample_count, sample_lowest_id) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,0,0,0,@p7,@p8)",
+                + " gps_lowest_id, gps_best_sample_id, sample_count, sample_lowest_id) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,0,-1,-1,@p7,@p8)",
                 measId, v[0], v[1], v[3], v[4], v[5], pc, all[0], all[1]);
             return new object[] { rmsMax, Convert.ToDouble(v[1]), Convert.ToDouble(v[2]), Convert.ToDouble(v[3]),
                 Convert.ToDouble(v[4]), Convert.ToDouble(v[5]), pc, Convert.ToInt64(all[0]), Convert.ToInt64(all[1]) };

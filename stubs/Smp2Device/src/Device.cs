@@ -54,6 +54,7 @@ namespace Smp2Device
         int _gainLevel = -1, _lastAutoLevel = 1, _refLimit = 59;
         int _unitE = UNIT_E, _unitH = UNIT_H;
         bool _autozeroed;
+        int _sensorInput;                 // AUTOZERO_SET_INPUT: 1 = sensor input not connected, 0 = connected
         DateTime _maxHoldFrom, _zeroedAt, _bbStart = DateTime.MinValue, _wphStart = DateTime.MinValue;
         double[,] _offsetRead = new double[GainCount, 3];
 
@@ -61,6 +62,7 @@ namespace Smp2Device
         bool _logging;
         long _measId = -1, _lastSampleId;
         DateTime _logStart, _logNext;
+        readonly Queue<double> _window = new Queue<double>();   // t of the running rows in the averaging interval
         double _avgInterval = 6, _logInterval = 1;
         int _avgType = 1;
 
@@ -349,6 +351,13 @@ namespace Smp2Device
                         int s = Autozero(_wphStart);
                         return r.T("status", s == 0 ? "PENDING" : s == 1 ? "RUNNING" : "OFFSET OK").Done();
                     }
+                case "AUTOZERO_SET_INPUT":
+                    {
+                        string i = c.Get("input");
+                        if (i != "0" && i != "1") return Bad("input");
+                        _sensorInput = i == "1" ? 1 : 0;
+                        return r.T("autozero_set_input", _sensorInput).Done();
+                    }
                 case "RESET_UI":
                     _maxHoldFrom = DateTime.Now;
                     return r.Done();
@@ -400,9 +409,9 @@ namespace Smp2Device
                         object[] s = _db.Stats(id, LimitValue(Convert.ToInt32(m[0][0])));
                         r.T("meas_id", id);
                         if (s != null)
-                            r.T("rms_max", R6((double)s[0])).T("rms_min", R6((double)s[1])).T("rms_avg", R6((double)s[2])).T("rms_avg_max", R6((double)s[3]))
-                             .T("peak_max", R6((double)s[4])).T("peak_min", R6((double)s[5])).T("limit_instant_max_pc", R6((double)s[6]))
-                             .T("gps_count", 0).T("gps_lowest_id", 0).T("gps_best_id", 0).T("samples_count", s[7]).T("samples_min_id", s[8]);
+                            r.T("rms_max", s[0]).T("rms_min", s[1]).T("rms_avg", R6((double)s[2])).T("rms_avg_max", s[3])
+                             .T("peak_max", s[4]).T("peak_min", s[5]).T("limit_instant_max_pc", R6((double)s[6]))
+                             .T("gps_count", 0).T("gps_lowest_id", -1).T("gps_best_id", -1).T("samples_count", s[7]).T("samples_min_id", s[8]);
                         else r.T("samples_count", 0);
                         return r.Done();
                     }
@@ -648,6 +657,7 @@ namespace Smp2Device
             _db.Exec("UPDATE Measures SET name = @p1 WHERE id = @p0", _measId, string.IsNullOrEmpty(name) ? "MEAS" + _measId.ToString("0000") : name);
             _db.Exec("UPDATE Probes SET measure_count = measure_count + 1 WHERE id = @p0", _probeId);
             _logging = true;
+            _window.Clear();
             _logStart = DateTime.Now;
             _logNext = _logStart.AddSeconds(_logInterval);
             Log("measure " + _measId + " started");
@@ -677,9 +687,9 @@ namespace Smp2Device
                         {
                             double[] bins = Spectrum(m, -1, LogBins);
                             for (int k = 0; k < bins.Length; k++)
-                                AddSample(m.Dir, bins[k], bins[k], k * _span * 1000.0 / LogBins, bins[k] * Math.Sqrt(2));
+                                AddSample(m.Dir, bins[k], false, k * _span * 1000.0 / LogBins, bins[k] * Math.Sqrt(2));
                         }
-                        AddSample(m.Dir, m.Total, Average(at), _dataType == DT_TIME ? 0 : -1, m.Peak);
+                        AddSample(m.Dir, m.Total, true, _dataType == DT_TIME ? 0 : -1, m.Peak);
                         if (_dataType == DT_FFT) StopLogging("spectrum saved");   // an FFT measurement holds one spectrum
                         _logNext = _logNext.AddSeconds(_logInterval);
                     }
@@ -698,11 +708,21 @@ namespace Smp2Device
             }
         }
 
-        void AddSample(double[] dir, double t, double tAvg, double f, double peak)
+        /// <summary>One Samples row. The totals are the lengths of the stored (rounded) axes, as the PC checks them;
+        /// a running row's t_avg is the quadratic mean of the logged t over the averaging interval (sliding), else t.</summary>
+        void AddSample(double[] dir, double t, bool running, double f, double peak)
         {
+            double[] a = dir.Select(d => R6(t * d)).ToArray(), p = dir.Select(d => R6(peak * d)).ToArray();
+            t = Math.Sqrt(a.Sum(v => v * v));
+            double tAvg = t;
+            if (running)
+            {
+                _window.Enqueue(t);
+                while (_window.Count > Math.Max(1, (int)((long)_avgInterval / _logInterval))) _window.Dequeue();
+                tAvg = Math.Sqrt(_window.Average(v => v * v));
+            }
             _lastSampleId = _db.Insert("INSERT INTO Samples (meas_id, x, y, z, gps_id, t, t_avg, f, t_p, px, py, pz) VALUES (@p0,@p1,@p2,@p3,0,@p4,@p5,@p6,@p7,@p8,@p9,@p10)",
-                _measId, R6(t * dir[0]), R6(t * dir[1]), R6(t * dir[2]), R6(t), R6(tAvg), R6(f), R6(peak),
-                R6(peak * dir[0]), R6(peak * dir[1]), R6(peak * dir[2]));
+                _measId, a[0], a[1], a[2], t, tAvg, R6(f), Math.Sqrt(p.Sum(v => v * v)), p[0], p[1], p[2]);
         }
 
         /// <summary>A new link (the PC's first command on a connection).</summary>
