@@ -52,7 +52,9 @@ namespace ProbeSpecs
             FREQ_LOG = CHP,
             FREQUENTIAL_SONO = CHP,
             MAX_MIN = 5,
-            DOSE = 6,
+            /// <summary>The reader's grid and chart cursor treat it as the spectrum (frequency in the
+            /// first column, span/400 resolution).</summary>
+            DOSE = FFT,
         }
 
         /// <summary>Database column sampling_mode, status tags sampling_mode and spatial_avg.</summary>

@@ -203,7 +203,14 @@ namespace SMP2reader.Tests
             };
             form.GetType().GetField("backgroundWorkerHTTPrequest", Private).SetValue(form, worker);
             Task click = Task.Run(() => Call(form, "buttonCCSendControlCenter_Click", null, EventArgs.Empty));
-            Assert.True(click.Wait(20000) && done.WaitOne(20000), "the upload did not finish");
+            bool finished = click.Wait(20000) && done.WaitOne(20000);
+            if (!finished)                                            // frees held connections so the click ends, not in a message box
+            {
+                ServicePointManager.FindServicePoint(new Uri(AppSettings.Default.Control_server_path)).CloseConnectionGroup(null);
+                click.Wait(20000);
+                done.WaitOne(20000);
+            }
+            Assert.True(finished, "the upload did not finish");
             return reply;
         }
 
@@ -228,7 +235,6 @@ namespace SMP2reader.Tests
                 Smp2Reader form = LoadForm(out items, name);
                 AppSettings.Default.Control_server_path = "http://127.0.0.1:" + port + "/comm/smp/";   // the Settings dialog's Server
                 form.GetType().GetField("_ItemMeasureSelected", Private).SetValue(form, items[0]);
-                Call(form, "GUI_ShowTabPageControlCenter");
                 Field<TabControl>(form, "tabControlMain").SelectedTab = Field<TabPage>(form, "tabPageControlCenter");
                 Call(form, "loadDataTabPageControlCenter", items[0].Index);
                 form.gmapDrag("(41.3874, 2.1686)");                  // what the map page reports when the marker is placed
