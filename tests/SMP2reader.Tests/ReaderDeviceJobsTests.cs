@@ -227,7 +227,8 @@ namespace SMP2reader.Tests
             Assert.Equal(smp.battery.getChargePercentage(), ReaderForm.Get<BatteryIndicator.Indicator>(form, "indicatorBattery").Value);
             Assert.Equal(Measures().Rows.Count.ToString(), text("textBoxMeasurements"));
             Series pie = ReaderForm.Get<Chart>(form, "chartDiskUse").Series[0];
-            Assert.Equal(int.Parse(text("textBoxSamples")), pie.Points[1].YValues[0]);          // "Used" of 1,000,000
+            ReaderForm.Call(form, "database_OnDataUpdated", (object)null);                       // the pie follows the database
+            ReaderForm.Pump(() => int.Parse(text("textBoxSamples")) == pie.Points[1].YValues[0], 5000, "pie");   // "Used" of 1,000,000
 
             // The meter's clock is wrong; the tab shows it, and sync sets it to the PC's time.
             Assert.True(new DeviceOperation(new CommandSetTime(new DateTime(2024, 1, 2, 3, 4, 5), 5000), smp.comms).RunBlocking().is_success);
@@ -269,6 +270,13 @@ namespace SMP2reader.Tests
             grid.Rows[2].Selected = true;
             Assert.Equal(((DateTime)grid.Rows[2].Cells[1].Value).ToOADate(), chart.ChartAreas[0].CursorX.Position, 6);
             chart.SaveImage(new MemoryStream(), ChartImageFormat.Bmp);                       // lays the plot out
+            // A click on a drawn point (the chart's HitTest) moves the cursor and the grid row to it.
+            DataPoint p4 = chart.Series["t"].Points[4];
+            foreach (string step in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1,
+                    (int)chart.ChartAreas[0].AxisX.ValueToPixelPosition(p4.XValue), (int)chart.ChartAreas[0].AxisY.ValueToPixelPosition(p4.YValues[0]), 0) });
+            Assert.Equal(p4.XValue, chart.ChartAreas[0].CursorX.Position, 6);
+            Assert.True(grid.Rows[4].Selected);
             int x0 = (int)chart.ChartAreas[0].AxisX.ValueToPixelPosition(chart.Series["t"].Points[1].XValue);
             int x1 = (int)chart.ChartAreas[0].AxisX.ValueToPixelPosition(chart.Series["t"].Points[3].XValue);
             int y = (int)chart.ChartAreas[0].AxisY.ValueToPixelPosition(t.Average());
