@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Utils;
 
@@ -21,10 +20,6 @@ namespace ProbeSpecs
         private const int VERSION_2 = 2;
 
         private Dictionary<Features, DataUtils.TriStateBool> _features = new Dictionary<Features, DataUtils.TriStateBool>();
-
-        public ProbeFeatures()
-        {
-        }
 
         /// <summary>Unknown until SetModelDependantFeatures has set the feature.</summary>
         public DataUtils.TriStateBool HasFeature(Features f)

@@ -7,7 +7,7 @@ namespace Firmware
   /// Firmware version "major.minor.build" with an optional one-letter suffix (' ' when none).
   /// Ordered by major, then minor, then build, then suffix. 0.0.0 means "unknown".
   /// </summary>
-  public class FwVersionNumber : IComparable<FwVersionNumber>
+  public class FwVersionNumber
   {
     private readonly int major;
     private readonly int minor;
@@ -60,23 +60,18 @@ namespace Firmware
       return value;
     }
 
-    public int CompareTo(FwVersionNumber other)
-    {
-      if (ReferenceEquals(other, null)) return 1;
-      int c = major.CompareTo(other.major);
-      if (c == 0) c = minor.CompareTo(other.minor);
-      if (c == 0) c = build.CompareTo(other.build);
-      if (c == 0) c = suffix.CompareTo(other.suffix);
-      return c;
-    }
-
     /// <summary>
     /// Null sorts before any version; two nulls are equal.
     /// </summary>
     private static int Compare(FwVersionNumber a, FwVersionNumber b)
     {
       if (ReferenceEquals(a, null)) return ReferenceEquals(b, null) ? 0 : -1;
-      return a.CompareTo(b);
+      if (ReferenceEquals(b, null)) return 1;
+      int c = a.major.CompareTo(b.major);
+      if (c == 0) c = a.minor.CompareTo(b.minor);
+      if (c == 0) c = a.build.CompareTo(b.build);
+      if (c == 0) c = a.suffix.CompareTo(b.suffix);
+      return c;
     }
 
     public static bool operator <(FwVersionNumber a, FwVersionNumber b) { return Compare(a, b) < 0; }

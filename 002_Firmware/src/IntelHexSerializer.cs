@@ -10,10 +10,6 @@ namespace Firmware
   {
     private const string UNSUPPORTED_RECORD_TYPE = "UNSUPPORTED_RECORD_TYPE";
 
-    public IntelHexSerializer()
-    {
-    }
-
     /// <summary>
     /// Parses one record. Data, end-of-file and extended address records (types 00, 01, 02, 04)
     /// are handled; the start address records (03, 05) throw an exception whose Message is

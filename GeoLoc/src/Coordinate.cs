@@ -37,10 +37,5 @@ namespace GeoLoc
         {
             return _degrees.ToString("0.000000", CultureInfo.CurrentCulture) + "°";
         }
-
-        public override string ToString()
-        {
-            return ToString(StringFormat.DD_dddddd_degrees);
-        }
     }
 }

@@ -26,7 +26,7 @@ namespace SplashScreen
             TopMost = true;
             StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(420, 90);
-            BackColor = Color.FromArgb(245, 132, 38);
+            BackColor = Corporate.Bravevik.Colors.CYLAVAN_ORANGE;
             _label = new Label
             {
                 Dock = DockStyle.Fill,

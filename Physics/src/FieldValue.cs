@@ -7,8 +7,6 @@ namespace Physics
     {
         private double _total, _x, _y, _z;
         private FieldUnits.Units _unit;
-        private EmData.DetectorType _detector;
-        private EmData.Filtering _filtering;
 
         private FieldValue() { }
 
@@ -21,8 +19,6 @@ namespace Physics
             v._y = y;
             v._z = z;
             v._unit = unit;
-            v._detector = detector;
-            v._filtering = filtering;
             return v;
         }
 

@@ -29,17 +29,11 @@ namespace Physics
         public double value { get { return _value; } }
 
         /// <summary>
-        /// Rescales the value to the given unit and keeps that unit. False for an unknown unit,
-        /// leaving the voltage unchanged.
+        /// Rescales the value to the given unit and keeps that unit. Always true.
         /// </summary>
         public bool ConvertToUnit(Unit unit)
         {
-            int from, to;
-            if (!GetExponent(_unit, out from) || !GetExponent(unit, out to))
-            {
-                return false;
-            }
-            _value = Scale(_value, from - to);
+            _value = Scale(_value, Exponent(_unit) - Exponent(unit));
             _unit = unit;
             return true;
         }
@@ -61,9 +55,7 @@ namespace Physics
 
         private double InVolts()
         {
-            int exponent;
-            GetExponent(_unit, out exponent);
-            return Scale(_value, exponent);
+            return Scale(_value, Exponent(_unit));
         }
 
         // value * 10^exponent, dividing for negative exponents to keep 5000 mV at exactly 5 V
@@ -73,20 +65,9 @@ namespace Physics
         }
 
         // the unit as a power of ten of volts
-        private static bool GetExponent(Unit unit, out int exponent)
+        private static int Exponent(Unit unit)
         {
-            switch (unit)
-            {
-                case Unit.V:
-                    exponent = 0;
-                    return true;
-                case Unit.mV:
-                    exponent = -3;
-                    return true;
-                default:
-                    exponent = 0;
-                    return false;
-            }
+            return unit == Unit.mV ? -3 : 0;
         }
     }
 }

@@ -32,7 +32,6 @@ namespace RJCP.IO.Ports
             _port_name = port_name;
         }
 
-        public string PortName { get { return _port_name; } }
         public bool IsOpen { get { return _stream != null && !_disposed && !device_lost; } }
         public bool IsDisposed { get { return _disposed; } }
         public bool PhysicalIsOpen { get { return _client != null; } }
@@ -49,7 +48,6 @@ namespace RJCP.IO.Ports
         /// <summary>A TCP send returns once the data is queued, so nothing is ever left to write.</summary>
         public int BytesToWrite { get { return 0; } }
 
-        public override bool CanTimeout { get { return true; } }
         public override int ReadTimeout {
             get { return _read_timeout; }
             set { _read_timeout = value; ApplyTimeouts(); }

@@ -14,7 +14,6 @@ namespace Smp2Device
     class Cmd
     {
         public string Name = "";
-        public int Timeout;
         public readonly List<KeyValuePair<string, string>> Params = new List<KeyValuePair<string, string>>();
 
         public bool Has(string key) { return Get(key) != null; }
@@ -38,7 +37,6 @@ namespace Smp2Device
         static readonly byte[] XmlStart = Encoding.ASCII.GetBytes("<?xml");
         static readonly byte[] Md5Tag = Encoding.ASCII.GetBytes("<md5>");
         static readonly Regex RxInstr = new Regex("<instruction>(.*?)</instruction>", RegexOptions.Singleline);
-        static readonly Regex RxTimeout = new Regex("<timeout_msec>(-?[0-9]+)</timeout_msec>");
         static readonly Regex RxMd5 = new Regex("<md5>([0-9A-Fa-f]{32})</md5></cmd>$");
         static readonly Regex RxParams = new Regex("<params>(.*)</params>", RegexOptions.Singleline);
         static readonly Regex RxChild = new Regex("<([A-Za-z_][A-Za-z0-9_.-]*)\\s*/>|<([A-Za-z_][A-Za-z0-9_.-]*)>(.*?)</\\2>", RegexOptions.Singleline);
@@ -83,8 +81,6 @@ namespace Smp2Device
             Match mi = RxInstr.Match(text);
             if (!text.StartsWith("<?xml") || !mi.Success) { error = "Malformed command"; return null; }
             var cmd = new Cmd { Name = Decode(mi.Groups[1].Value).Trim().ToUpperInvariant() };
-            Match mt = RxTimeout.Match(text);
-            if (mt.Success) int.TryParse(mt.Groups[1].Value, out cmd.Timeout);
             Match mp = RxParams.Match(text);
             if (mp.Success)
                 foreach (Match c in RxChild.Matches(mp.Groups[1].Value))
