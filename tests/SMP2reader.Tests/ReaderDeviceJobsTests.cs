@@ -128,7 +128,8 @@ namespace SMP2reader.Tests
         private int Log(string name, int seconds, bool spectrum = false)
         {
             if (spectrum) smp.probe.SetDataTypeBlocking(Probes.DataType.FREQUENTIAL);
-            Assert.True(new DeviceOperation(new CommandMeasureStart(10000, name), smp.comms).RunBlocking().is_success);
+            new DeviceOperation(new CommandMeasureStop(3000), smp.comms).RunBlocking();     // a log left running refuses a start
+            Assert.True(new DeviceOperation(new CommandMeasureStart(10000, name), smp.comms).RunBlocking().is_success, _meter.output);
             Thread.Sleep(seconds * 1000);
             new DeviceOperation(new CommandMeasureStop(3000), smp.comms).RunBlocking();
             if (spectrum) smp.probe.SetDataTypeBlocking(Probes.DataType.TEMPORAL);
@@ -340,7 +341,8 @@ namespace SMP2reader.Tests
         [Fact]
         public void Snapshots_ViewUpright_GoToItsMeasurement_SaveAndErase()
         {
-            Assert.True(new DeviceOperation(new CommandMeasureStart(10000, "snapjob"), smp.comms).RunBlocking().is_success);
+            new DeviceOperation(new CommandMeasureStop(3000), smp.comms).RunBlocking();
+            Assert.True(new DeviceOperation(new CommandMeasureStart(10000, "snapjob"), smp.comms).RunBlocking().is_success, _meter.output);
             Thread.Sleep(2500);
             smp.keyboard.SendKey(Keyboard.Key.REMOTE_COMMAND_SCREENSHOT);
             Thread.Sleep(1500);
