@@ -42,10 +42,7 @@ namespace SMP2reader.Tests
             local_dir = Path.Combine(root, "local");
             Directory.CreateDirectory(local_dir);
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            port = TestPorts.Free();
 
             var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data_dir + "\"" + (probe == null ? "" : " --probe " + probe)) {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };

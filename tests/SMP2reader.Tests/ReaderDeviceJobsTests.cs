@@ -163,10 +163,7 @@ namespace SMP2reader.Tests
         [InlineData("0403:7BC8")]               // fiber: a loss shows only on a failed exchange
         public void Connection_DropsWhenTheMeterLeaves_AndComesBackByItself(string vid_pid)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestPorts.Free();
             string root = Path.Combine(Path.GetTempPath(), "smp2job1_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
             string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath),

@@ -221,10 +221,7 @@ namespace SMP2reader.Tests
             string received = Path.Combine(_dir, "cc"), devices = Path.Combine(_dir, "devices.txt"), picture = Path.Combine(_dir, "site.png");
             File.WriteAllText(devices, "");
             using (var bmp = new Bitmap(40, 30)) bmp.Save(picture, ImageFormat.Png);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestPorts.Free();
             string dll = Path.GetFullPath(Path.Combine(BinDir, "../../../../../stubs/ControlCenter/bin/Debug/net10.0/ControlCenter.dll"));
             Process server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + received + "\" --devices \"" + devices + "\"") {
                 UseShellExecute = false, RedirectStandardOutput = true });

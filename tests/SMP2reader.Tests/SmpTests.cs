@@ -93,14 +93,6 @@ namespace SMP2reader.Tests
             }
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static SMP2 CreateMeter(int port)
         {
@@ -113,7 +105,7 @@ namespace SMP2reader.Tests
         [Fact]
         public void AttachedMeter_Connects_Answers_AndDisconnectsWhenGone()
         {
-            int port = FreePort();
+            int port = TestPorts.Free();
             SMP2 smp = CreateMeter(port);
             var events = new List<ConnectionEventArgs.Status>();
             var changed = new AutoResetEvent(false);
@@ -145,7 +137,7 @@ namespace SMP2reader.Tests
         [Fact]
         public void ReplyWithBadMd5_IsRetriedThreeTimes_ThenFails()
         {
-            int port = FreePort();
+            int port = TestPorts.Free();
             using (var peer = new MeterPeer(port)) {
                 SMP2 smp = CreateMeter(port);
                 try {
