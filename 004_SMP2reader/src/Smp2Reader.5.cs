@@ -270,6 +270,7 @@ namespace SMP2_reader
 
         private void disk_OnDataUpdated(object sender)
         {
+            GuiUtils.CallMethodThatUpdatesControlUI(tabControlMain, new Action(GUI_RefreshInfoDisk));
         }
 
         private void database_OnDataUpdated(object sender)

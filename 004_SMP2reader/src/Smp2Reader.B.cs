@@ -147,11 +147,11 @@ namespace SMP2_reader {
 				GridViewSamples.Invoke(new System.Windows.Forms.MethodInvoker(() => {
 
 					this.buttonCancelDownload.Visible = true;
+					SamplesTableAddData(data_table, _ItemMeasureSelectedIndex, true);
 					// Once _cancelGetSample is set, no further page is requested, so this reply is
 					// the last one.
 					if (_cancelGetSample == false)
 						_smp.user_data.GetSamples(meas_id, _offset_last_samples_result, this.OnQuerySamplesComplete);
-					SamplesTableAddData(data_table, _ItemMeasureSelectedIndex, true);
 					dataGridSamplesFill(_SamplesTable[_ItemMeasureSelectedIndex]);
 					chartUpdateAxisYScale();
 				}));
@@ -159,9 +159,9 @@ namespace SMP2_reader {
 			}
 			else {
 				this.buttonCancelDownload.Visible = true;
+				SamplesTableAddData(data_table, _ItemMeasureSelectedIndex, true);
 				if (_cancelGetSample == false)
 					_smp.user_data.GetSamples(meas_id, _offset_last_samples_result, this.OnQuerySamplesComplete);
-				SamplesTableAddData(data_table, _ItemMeasureSelectedIndex, true);
 				dataGridSamplesFill(_SamplesTable[_ItemMeasureSelectedIndex]);
 				chartUpdateAxisYScale();
 			}

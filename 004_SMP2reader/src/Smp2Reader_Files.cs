@@ -33,7 +33,7 @@ namespace SMP2_reader
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 }
 
-                aux.Save(path);
+                aux.Save(path, System.Drawing.Imaging.ImageFormat.Png);
                 // The bitmap keeps its source file open, so it must be disposed before the
                 // original can be deleted.
                 aux.Dispose();

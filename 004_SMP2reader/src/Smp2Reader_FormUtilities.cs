@@ -152,26 +152,23 @@ namespace SMP2_reader
 
         private void InitAndOpenRegistrationForm()
         {
-            // The registration form runs its own message loop on a separate STA thread so it does
-            // not block this form. As a foreground thread, it keeps the process alive until the
-            // form is closed.
-            Thread newWindowThread = new Thread(Thread_InitAndOpenRegistrationForm);
-            newWindowThread.SetApartmentState(ApartmentState.STA);
-            newWindowThread.IsBackground = false;
-
-            newWindowThread.Start();
+            // The registration form is shown on this form's UI thread, without a message loop of
+            // its own: under Mono a second loop on another thread hangs the X11 driver (ScrollWindow)
+            // and kept the process alive after exit. One loop serves every window, and the form ends
+            // with the program.
+            this.BeginInvoke(new MethodInvoker(Thread_InitAndOpenRegistrationForm));
         }
 
         private void Thread_InitAndOpenRegistrationForm()
         {
-            // The flag is set on the new thread. A registerUnit call made before that thread runs
-            // can still start a second form.
+            // The flag is set when the queued call runs. A registerUnit call made before that can
+            // still start a second form.
             _registrationAlreadyAskInSession = true;
 
-            Application.Run(new Registration(_smp.system.device_serial,
+            new Registration(_smp.system.device_serial,
 
                     System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName)
-                    );
+                    .Show();
         }
 
         /// <summary>

@@ -224,6 +224,10 @@ namespace SMP2reader.Tests
             Assert.Equal(smp.expansion_400k.version.ToString(), text("textBoxFactoryFirmExpVersion"));
             Assert.Equal(smp.battery.getChargePercentage(), ReaderForm.Get<BatteryIndicator.Indicator>(form, "indicatorBattery").Value);
             Assert.Equal(Measures().Rows.Count.ToString(), text("textBoxMeasurements"));
+            Func<long, string> size = bytes => string.Format(new FileSystem.FileSizeFormatProvider(), "{0:fs}", bytes);
+            ReaderForm.Call(form, "disk_OnDataUpdated", (object)null);                           // the disk boxes follow the disk
+            ReaderForm.Pump(() => text("textBoxDiskTotal") == size(smp.disk.total_bytes) && text("textBoxDiskFree") == size(smp.disk.free_bytes)
+                && text("textBoxDiskUsed") == size(smp.disk.used_bytes) && smp.disk.total_bytes > 0, 5000, "disk: " + text("textBoxDiskTotal"));
             Series pie = ReaderForm.Get<Chart>(form, "chartDiskUse").Series[0];
             ReaderForm.Call(form, "database_OnDataUpdated", (object)null);                       // the pie follows the database
             ReaderForm.Pump(() => int.Parse(text("textBoxSamples")) == pie.Points[1].YValues[0], 5000, "pie");   // "Used" of 1,000,000
