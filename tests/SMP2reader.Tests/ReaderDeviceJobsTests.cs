@@ -368,6 +368,7 @@ namespace SMP2reader.Tests
             ReaderForm.Pump(() => !string.IsNullOrEmpty(picture.ImageLocation) && File.Exists(picture.ImageLocation), 20000, "picture not shown");
             using (var shown = new Bitmap(picture.ImageLocation)) {
                 Assert.Equal(new Size(272, 480), shown.Size);
+                Assert.Equal(System.Drawing.Imaging.ImageFormat.Png.Guid, shown.RawFormat.Guid);          // a .png file holds PNG data
                 Assert.Equal(Color.FromArgb(200, 24, 24).ToArgb(), shown.GetPixel(0, 0).ToArgb());
             }
 

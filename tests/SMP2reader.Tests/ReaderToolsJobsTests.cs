@@ -238,7 +238,12 @@ namespace SMP2reader.Tests
             var culture = Thread.CurrentThread.CurrentCulture;
             var ui_culture = Thread.CurrentThread.CurrentUICulture;
             try {
-                using (var form = new Registration(smp.system.device_serial, "xx")) {
+                Smp2Reader main = ReaderForm.Open(smp, _dir);
+                ReaderForm.Call(main, "productRegistrationToolStripMenuItem_Click", null, EventArgs.Empty);
+                Registration shown = null;
+                ReaderForm.Pump(() => (shown = Application.OpenForms.OfType<Registration>().FirstOrDefault()) != null, 10000, "no registration form");
+                Assert.False(shown.InvokeRequired);                     // on the program's UI thread, no loop of its own
+                using (var form = shown) {
                     form.loadForm(smp.system.device_serial, "xx");     // unknown language: the English page
                     Call(form, "buttonDoNotRemind_Click", null, EventArgs.Empty);
                     Assert.False(new AppSettings().tobeRegistered);
@@ -246,6 +251,7 @@ namespace SMP2reader.Tests
                     Assert.True(new AppSettings().tobeRegistered);
                 }
             } finally {
+                ReaderForm.CloseAll();
                 s.tobeRegistered = before;
                 s.Save();
                 Thread.CurrentThread.CurrentCulture = culture;
