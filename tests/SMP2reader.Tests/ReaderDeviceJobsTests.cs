@@ -309,6 +309,14 @@ namespace SMP2reader.Tests
             bins.ClearSelection();
             bins.Rows[3].Selected = true;                             // a bin moves the cursor to its frequency
             Assert.Equal(Convert.ToDouble(bins.Rows[3].Cells[0].Value), chart.ChartAreas[0].CursorX.Position);
+            // 400 bins span/400 apart, the resolution the click searches in: a click on a spectral line selects its bin.
+            Assert.Equal(400, chart.Series["FFT"].Points.Count);
+            int k = Enumerable.Range(1, 399).OrderBy(i => -chart.Series["FFT"].Points[i].YValues[0]).First();
+            chart.SaveImage(new MemoryStream(), ChartImageFormat.Bmp);
+            foreach (string step in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1,
+                    (int)Math.Round(chart.ChartAreas[0].AxisX.ValueToPixelPosition(chart.Series["FFT"].Points[k].XValue)), (int)chart.ChartAreas[0].AxisY.ValueToPixelPosition(chart.Series["FFT"].Points[k].YValues[0]), 0) });
+            Assert.True(bins.Rows[k].Selected, "bin " + k);
 
             // Cancel: no page is asked for after it, so fewer rows than samples stay.
             Smp2Reader other = ReaderForm.Open(smp, _meter.local_dir);

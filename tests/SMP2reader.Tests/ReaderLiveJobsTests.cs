@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
 using Firmware;
 using Physics;
 using ProbeSpecs;
@@ -143,6 +145,19 @@ namespace SMP2reader.Tests
             Clipboard.Clear();
             Handler(form, "Main_KeyDown", form, new KeyEventArgs(Keys.Control | Keys.C));
             Assert.True(Clipboard.ContainsImage());
+
+            // "Log": the next frames draw the spectrum on a logarithmic frequency axis (each frame sets its minimum to 0).
+            Func<DeviceOperationEventArgs> frame = () => new DeviceOperation(new CommandFftGet(Geometry.Axis.TOTAL, 3000), smp.comms).RunBlocking();
+            object viewer = Field(form, "spectrumAveragerViewerControl_Live");                  // its chart is made when it first shows
+            viewer.GetType().GetMethod("GUI_CreateGraph", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewer, null);
+            Handler(form, "Live_ProcessNewCmdProbeFftGet", frame());
+            Handler(form, "button1_Click_1", null, EventArgs.Empty);
+            Handler(form, "Live_ProcessNewCmdProbeFftGet", frame());
+            var live = (Chart)Field(form, "chartLive");
+            live.SaveImage(new MemoryStream(), ChartImageFormat.Bmp);
+            ChartAxis x = live.ChartAreas[0].AxisX;
+            Assert.True(x.IsLogarithmic);
+            Assert.InRange(x.Minimum, double.Epsilon, live.Series["FFT"].Points[0].XValue);        // drawn from above 0 to the first bin
         }
 
         private class ResetButton : ButtonResetMaxHold

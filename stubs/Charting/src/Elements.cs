@@ -71,10 +71,11 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         internal ChartAxis(ChartArea area, bool isX) { Area = area; IsX = isX; ScaleView.Chart = area.Chart; }
 
-        public double Minimum { get { return double.IsNaN(minimum) ? AutoMin : minimum; } set { minimum = value; Changed(); } }
-        public double Maximum { get { return double.IsNaN(maximum) ? AutoMax : maximum; } set { maximum = value; Changed(); } }
-        internal double SetMinimum { get { return minimum; } }
-        internal double SetMaximum { get { return maximum; } }
+        public double Minimum { get { return double.IsNaN(SetMinimum) ? AutoMin : minimum; } set { minimum = value; Changed(); } }
+        public double Maximum { get { return double.IsNaN(SetMaximum) ? AutoMax : maximum; } set { maximum = value; Changed(); } }
+        // A limit of 0 or less on a logarithmic axis counts as automatic.
+        internal double SetMinimum { get { return log && minimum <= 0 ? double.NaN : minimum; } }
+        internal double SetMaximum { get { return log && maximum <= 0 ? double.NaN : maximum; } }
         public double Interval { get; set; } = double.NaN;
         public DateTimeIntervalType IntervalType { get; set; }
         bool log;

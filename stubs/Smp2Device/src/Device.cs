@@ -473,6 +473,28 @@ namespace Smp2Device
             return r.Done();
         }
 
+        /// <summary>A key pressed on the meter itself (a line typed on the stand-in's console): START and STOP start and
+        /// stop logging in the data type the meter is in; the others act as the KEY command's.</summary>
+        public string Press(string key)
+        {
+            if (key == "START")
+            {
+                if (_logging) return "already logging";
+                if (!_probe) return "no probe connected";
+                StartLogging(null);
+                return "measure " + _measId + " started";
+            }
+            if (key == "STOP")
+            {
+                if (!_logging) return "not logging";
+                StopLogging("measurement stopped");
+                return "measure " + _measId + " stopped";
+            }
+            if (Array.IndexOf(Keys, key) < 0) return "keys: START STOP " + string.Join(" ", Keys);
+            Key(key, Reply.Ok("KEY"));
+            return key + " pressed";
+        }
+
         // ---------------- field model ----------------
 
         static readonly double[] LineHz = { 16.7, 50, 150, 250, 20e3, 150e3 };
@@ -685,9 +707,9 @@ namespace Smp2Device
                         var m = Model(at);
                         if (_dataType == DT_FFT || _dataType == DT_FREQLOG)
                         {
-                            double[] bins = Spectrum(m, -1, LogBins);
+                            double[] bins = Spectrum(m, -1, _dataType == DT_FFT ? LiveBins : LogBins);   // an FFT measurement at the live resolution
                             for (int k = 0; k < bins.Length; k++)
-                                AddSample(m.Dir, bins[k], false, k * _span * 1000.0 / LogBins, bins[k] * Math.Sqrt(2));
+                                AddSample(m.Dir, bins[k], false, k * _span * 1000.0 / bins.Length, bins[k] * Math.Sqrt(2));
                         }
                         AddSample(m.Dir, m.Total, true, _dataType == DT_TIME ? 0 : -1, m.Peak);
                         if (_dataType == DT_FFT) StopLogging("spectrum saved");   // an FFT measurement holds one spectrum

@@ -1,12 +1,14 @@
 // Stand-in for the SMP2 meter (no real meter exists here): the meter's virtual COM port is a TCP
 // endpoint on 127.0.0.1. Usage: Smp2Device --port 5025 --data DIR [--firmware 1.73.0]
 // [--serial 23SM0042] [--probe 22WP100417 | --probe none]. A nap, reset or firmware burn closes the
-// endpoint for a few seconds (the meter leaves the bus) and opens it again.
+// endpoint for a few seconds (the meter leaves the bus) and opens it again. A line typed on the console
+// presses a key of the meter (Device.Press).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
@@ -33,6 +35,7 @@ namespace Smp2Device
             _dev = new Device(Path.GetFullPath(opt["--data"]), opt["--firmware"], opt["--serial"],
                 opt["--probe"] == "none" ? null : opt["--probe"]);
             new Thread(Ticker) { IsBackground = true }.Start();
+            new Thread(Console_Keys) { IsBackground = true }.Start();
             Console.WriteLine("SMP2 stand-in listening on 127.0.0.1:" + _port + ", data in " + Path.GetFullPath(opt["--data"]));
             while (true)
             {
@@ -68,6 +71,19 @@ namespace Smp2Device
                 try { lock (_dev) _dev.Tick(); }
                 catch (Exception ex) { Console.Error.WriteLine(ex); }
             }
+        }
+
+        [DllImport("libc")] static extern int tcgetpgrp(int fd);
+        [DllImport("libc")] static extern int getpgrp();
+
+        /// <summary>The meter's own keys: a key name a line on the console (START, STOP, F4, ...). A terminal is read
+        /// only while the stand-in is its foreground job: one started with `&` would be stopped by reading it.</summary>
+        static void Console_Keys()
+        {
+            while (!Console.IsInputRedirected && tcgetpgrp(0) != getpgrp()) Thread.Sleep(500);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                if (line.Trim() != "") lock (_dev) Console.WriteLine(_dev.Press(line.Trim().ToUpperInvariant()));
         }
 
         static void Serve(TcpClient client)
