@@ -10,7 +10,7 @@ namespace GeoLoc
     /// </summary>
     public static class GoogleMapsStatic
     {
-        private const string URL = "https://maps.googleapis.com/maps/api/staticmap";
+        private const string PATH = "/maps/api/staticmap";
         private const int TIMEOUT_MS = 5000;
 
         /// <summary>Map style; the name is the URL's maptype value.</summary>
@@ -28,7 +28,7 @@ namespace GeoLoc
         {
             string url = string.Format(CultureInfo.InvariantCulture,
                 "{0}?center={1},{2}&zoom={3}&size={4}x{5}&maptype={6}&markers={1},{2}&key={7}",
-                URL, latitude, longitude, zoom, width, height, type, Uri.EscapeDataString(api_key ?? ""));
+                MapsService.BaseUrl + PATH, latitude, longitude, zoom, width, height, type, Uri.EscapeDataString(api_key ?? ""));
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);

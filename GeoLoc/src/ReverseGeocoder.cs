@@ -32,7 +32,7 @@ namespace GeoLoc
     /// </summary>
     public class ReverseGeocoder
     {
-        private const string URL = "https://maps.googleapis.com/maps/api/geocode/xml";
+        private const string PATH = "/maps/api/geocode/xml";
         private const int TIMEOUT_MS = 5000;
 
         private readonly string _api_key;
@@ -65,7 +65,7 @@ namespace GeoLoc
             try
             {
                 string url = string.Format(CultureInfo.InvariantCulture, "{0}?latlng={1},{2}&key={3}",
-                    URL, _latitude, _longitude, Uri.EscapeDataString(_api_key ?? ""));
+                    MapsService.BaseUrl + PATH, _latitude, _longitude, Uri.EscapeDataString(_api_key ?? ""));
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Timeout = TIMEOUT_MS;
                 request.ReadWriteTimeout = TIMEOUT_MS;

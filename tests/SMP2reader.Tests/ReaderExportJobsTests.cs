@@ -110,6 +110,17 @@ namespace SMP2reader.Tests
                     e => new StreamReader(e.Open()).ReadToEnd().Contains(source));
         }
 
+        /// <summary>Starts the maps stand-in on a free loopback port and points GeoLoc at it, as the README's start does.</summary>
+        private static Process StartMaps()
+        {
+            int port = TestPorts.Free();
+            string dll = Path.GetFullPath(Path.Combine(BinDir, "../../../../../stubs/Maps/bin/Debug/net10.0/Maps.dll"));
+            Process maps = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.True(maps.StandardOutput.ReadLine().StartsWith("maps service on"));
+            Environment.SetEnvironmentVariable("MAPS_SERVICE_URL", "http://127.0.0.1:" + port);
+            return maps;
+        }
+
         [Fact]
         public void ExportToExcel_WritesOneWorkbookPerMeasurement_AndSeveralIntoOneWithSummary()
         {
@@ -117,8 +128,13 @@ namespace SMP2reader.Tests
             List<ListViewItem> items;
             Smp2Reader form = LoadForm(out items, temporal, fft);
             List<DataTable> tables = Field<List<DataTable>>(form, "_SamplesTable");
-            foreach (ListViewItem item in items)
-                Exporter(form).exportMeasurement(item, tables[item.Index], null);
+            ((infoListViewMeasurement)items[0].Tag).latitude = 41.3874;      // a GPS position for the first
+            ((infoListViewMeasurement)items[0].Tag).longitude = 2.1686;
+            AppSettings.Default.localPath = _dir;
+            AppSettings.Default.exportMapInExcel = true;                      // the Settings dialog's "Insert a map"
+            using (Process maps = StartMaps())
+                try { foreach (ListViewItem item in items) Exporter(form).exportMeasurement(item, tables[item.Index], null); }
+                finally { maps.Kill(); AppSettings.Default.exportMapInExcel = false; }
             ExportToExcel several = Exporter(form);
             several.initializeDocumentWithFormat();
             foreach (ListViewItem item in items)
@@ -131,7 +147,10 @@ namespace SMP2reader.Tests
             {
                 string file = Directory.GetFiles(_dir, smp.system.device_serial + "_*_" + Name(items[i]) + ".xlsx").Single();
                 using (var wb = new XLWorkbook(file))
+                {
                     AssertMeasurementSheet(file, wb.Worksheet("Report"), Name(items[i]), tables[items[i].Index], i == 1);
+                    Assert.True(i == 1 || wb.Worksheet("Report").Pictures.Any(p => p.OriginalWidth == 180 && p.OriginalHeight == 180), "no map");
+                }
             }
             using (var wb = new XLWorkbook(one))
             {
@@ -224,7 +243,7 @@ namespace SMP2reader.Tests
             int port = TestPorts.Free();
             string dll = Path.GetFullPath(Path.Combine(BinDir, "../../../../../stubs/ControlCenter/bin/Debug/net10.0/ControlCenter.dll"));
             Process server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + received + "\" --devices \"" + devices + "\"") {
-                UseShellExecute = false, RedirectStandardOutput = true });
+                UseShellExecute = false, RedirectStandardOutput = true }), maps = StartMaps();
             try
             {
                 Assert.True(server.StandardOutput.ReadLine().StartsWith("control centre on"));
@@ -235,8 +254,8 @@ namespace SMP2reader.Tests
                 Field<TabControl>(form, "tabControlMain").SelectedTab = Field<TabPage>(form, "tabPageControlCenter");
                 Call(form, "loadDataTabPageControlCenter", items[0].Index);
                 form.gmapDrag("(41.3874, 2.1686)");                  // what the map page reports when the marker is placed
-                Field<TextBox>(form, "textBoxCCAddress").Text = "Carrer Gran 1";
-                Field<TextBox>(form, "textBoxCCCity").Text = "Barcelona";
+                Call(form, "buttonCCSearchAddress_Click", null, EventArgs.Empty);   // "Find address" fills street and city
+                for (int t = 0; t < 200 && Field<TextBox>(form, "textBoxCCCity").Text == ""; t++) { Application.DoEvents(); Thread.Sleep(50); }
                 Field<PictureBox>(form, "pictureBoxControlCenter").ImageLocation = picture;
 
                 Assert.Equal("DEVICE NOT EXIST", Send(form));
@@ -245,7 +264,7 @@ namespace SMP2reader.Tests
 
                 string upload = File.ReadAllLines(Path.Combine(received, "uploads.jsonl")).Single();
                 foreach (string field in new[] { "\"SERIAL\":\"" + smp.system.device_serial + "\"", "\"LAT\":\"41.3874\"", "\"LNG\":\"2.1686\"",
-                                                 "\"DIRECTION\":\"Carrer Gran 1\"", "\"CITY\":\"Barcelona\"", "\"DATA\":\"" })
+                                                 "\"DIRECTION\":\"Street 39, 169\"", "\"CITY\":\"Cell 41N 002E\"", "\"DATA\":\"" })
                     Assert.Contains(field, upload);
                 Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Directory.GetFiles(received, "*.png").Single()));
                 form.Dispose();
@@ -253,6 +272,7 @@ namespace SMP2reader.Tests
             finally
             {
                 server.Kill();
+                maps.Kill();
             }
         }
     }
