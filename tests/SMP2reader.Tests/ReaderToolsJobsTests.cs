@@ -29,6 +29,7 @@ namespace SMP2reader.Tests
     {
         private readonly MeterStandIn _meter;
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "smp2tools_" + Guid.NewGuid().ToString("N"));
+        private static readonly string ProgramDir = Path.GetDirectoryName(new Uri(typeof(FormUpdateFirmwareMainBoard).Assembly.CodeBase).LocalPath);
         private SMP2 smp { get { return _meter.smp; } }
 
         public ReaderToolsJobsTests(MeterStandIn meter)
@@ -123,6 +124,12 @@ namespace SMP2reader.Tests
             Assert.True(WaitFor(() => form.DialogResult == DialogResult.OK, 90000), _meter.output);
             Assert.True(WaitFor(() => smp.system.fw_version == new FwVersionNumber(1, 70, 0, ' '), 10000), smp.system.fw_version.ToString());
             Assert.True(WaitFor(() => offers > 0, 15000), "no update offer below lastFirmware");
+
+            form = new FormUpdateFirmwareMainBoard(smp, true);                   // the file the accepted offer opens
+            using (new ReaderForm.Answerer())                                    // a refused file's message box fails below
+                Call(form, "updateFirmware", Path.Combine(ProgramDir, "content", "SMP2.HEX"));
+            Assert.True(WaitFor(() => form.DialogResult == DialogResult.OK, 90000), _meter.output);
+            Assert.True(WaitFor(() => smp.system.fw_version == new FwVersionNumber(AppSettings.Default.lastFirmware), 10000), smp.system.fw_version.ToString());
         }
 
         [Fact]
@@ -147,8 +154,7 @@ namespace SMP2reader.Tests
         [Fact]
         public void ExpansionBoardUpdate_RunsUpdaterInRam_FlashesFrames_NewVersionReported()
         {
-            string updater_bin = Path.Combine(_dir, "UPDX400K.bin");
-            File.WriteAllBytes(updater_bin, Image(0x2000, "UPDX400K", "0.1"));
+            string updater_bin = Path.Combine(ProgramDir, "ExpBoard", "Exp400k", "UPDX400K.bin");
             string new_bin = Path.Combine(_dir, "EXP297.BIN");
             File.WriteAllBytes(new_bin, Image(0x11000, "EXP400K", "2.97"));      // > 0x10000: safety bytes go last
 
@@ -156,7 +162,7 @@ namespace SMP2reader.Tests
             FirmwareChangedEventArgs result = null;
             updater.OnFirmwareChanged += (s, e) => result = e;
             // SetNewProgram takes UPDX400K.bin from the program's folder (the entry executable's), which a
-            // test runner is not: the same two stages are started here with the test's files.
+            // test runner is not: the same two stages are started here with the shipped updater.
             SetField(updater, "_new_bin_path", new_bin);
             SetField(updater, "_new_baudrate", 4000000);
             var in_ram_runner = (ExpBoardProgramChanger)Field(updater, "_in_ram_runner");
