@@ -26,7 +26,12 @@ namespace Utils
             }
             try
             {
-                c.Invoke(action);
+                // Mono drops a call queued to a window destroyed before it ran, and Invoke would wait for ever.
+                IAsyncResult call = c.BeginInvoke(action);
+                while (!call.AsyncWaitHandle.WaitOne(50))
+                    if (c.IsDisposed || !c.IsHandleCreated)
+                        return;
+                c.EndInvoke(call);
             }
             catch (Exception ex) when (ex is ObjectDisposedException || ex is InvalidOperationException)
             {

@@ -25,7 +25,8 @@ namespace SMP2reader.Tests
         public readonly int port;
         public readonly string data_dir, local_dir;
         public readonly SMP2 smp;
-        private readonly Process _process;
+        private readonly string _dll;
+        private Process _process;
         private readonly StringBuilder _output = new StringBuilder();
 
         public MeterStandIn() : this(null) { }
@@ -34,9 +35,9 @@ namespace SMP2reader.Tests
         protected MeterStandIn(string probe)
         {
             // CodeBase, not Location: the runner shadow-copies the test assembly.
-            string dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(MeterStandIn).Assembly.CodeBase).LocalPath),
+            _dll = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(MeterStandIn).Assembly.CodeBase).LocalPath),
                 "../../../../../stubs/Smp2Device/bin/Debug/net10.0/Smp2Device.dll"));
-            Assert.True(File.Exists(dll), "stand-in not built: " + dll);
+            Assert.True(File.Exists(_dll), "stand-in not built: " + _dll);
             string root = Path.Combine(Path.GetTempPath(), "smp2dev_" + Guid.NewGuid().ToString("N"));
             data_dir = Path.Combine(root, "card");
             local_dir = Path.Combine(root, "local");
@@ -44,20 +45,8 @@ namespace SMP2reader.Tests
 
             port = TestPorts.Free();
 
-            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port + " --data \"" + data_dir + "\"" + (probe == null ? "" : " --probe " + probe)) {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            _process = Process.Start(info);
-            _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _process.BeginOutputReadLine();
-            _process.BeginErrorReadLine();
             try {
-                var up = Stopwatch.StartNew();
-                while (!Accepts()) {
-                    Assert.True(!_process.HasExited && up.ElapsedMilliseconds < 30000, "stand-in did not start: " + output);
-                    Thread.Sleep(100);
-                }
-
+                Start(probe == null ? "" : "--probe " + probe);
                 Environment.SetEnvironmentVariable("USB_VIRTUAL_COM_PORTS", "1FC9:807B=127.0.0.1:" + port);
                 smp = new SMP2(local_dir);
                 var connected = new ManualResetEvent(smp.comms.is_connected);
@@ -73,6 +62,30 @@ namespace SMP2reader.Tests
                 Dispose();                                            // xunit does not dispose a fixture whose constructor threw
                 throw;
             }
+        }
+
+        private void Start(string options)
+        {
+            var info = new ProcessStartInfo("dotnet", "\"" + _dll + "\" --port " + port + " --data \"" + data_dir + "\" " + options) {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            _process = Process.Start(info);
+            _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            var up = Stopwatch.StartNew();
+            while (!Accepts()) {
+                Assert.True(!_process.HasExited && up.ElapsedMilliseconds < 30000, "stand-in did not start: " + output);
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>The meter leaves (its process ends) and comes back on the same port and data, with these options.</summary>
+        public void Restart(string options)
+        {
+            _process.Kill();
+            _process.WaitForExit(5000);
+            Start(options);
         }
 
         public string output { get { lock (_output) return _output.ToString(); } }

@@ -89,47 +89,44 @@ namespace SMP2reader.Tests
             return data;
         }
 
-        /// <summary>Intel HEX firmware file (data records + end record).</summary>
-        private string HexFile(string name, string version)
-        {
-            byte[] data = Image(0x4000, "SMP2", version);
-            var sb = new StringBuilder();
-            for (int at = 0; at < data.Length; at += 16) {
-                var rec = new List<byte> { 16, (byte)(at >> 8), (byte)at, 0 };
-                rec.AddRange(data.Skip(at).Take(16));
-                sb.Append(':').Append(BitConverter.ToString(rec.ToArray()).Replace("-", ""))
-                  .Append(((byte)(-rec.Sum(b => b))).ToString("X2")).Append('\n');
-            }
-            sb.Append(":00000001FF\n");
-            string path = Path.Combine(_dir, name);
-            File.WriteAllText(path, sb.ToString());
-            return path;
-        }
-
         // ---------------- job 9: firmware ----------------
 
         [Fact]
-        public void MainBoardDialog_BurnsTheFile_AndTheUpdateOfferFollowsTheMeterVersion()
+        public void AutomaticMainBoardUpdate_BurnsTheShippedFile_AndTheMeterIsSeenAgainAfterwards()
         {
+            // The accepted offer runs the main form's modal dialog, which burns content/SMP2.HEX from the
+            // executable's folder, here the test runner's.
+            string hex = Path.Combine(Application.StartupPath, "content", "SMP2.HEX");
+            Directory.CreateDirectory(Path.GetDirectoryName(hex));
+            File.Copy(Path.Combine(ProgramDir, "content", "SMP2.HEX"), hex, true);
+            Smp2Reader main = ReaderForm.Open(smp, _dir);
             var trigger = new FwUpdateTrigger(smp);
-            int offers = 0;
-            trigger.StartUpdateMaiboard += () => Interlocked.Increment(ref offers);
+            int offers = 0, updates = 0;
+            trigger.StartUpdateMaiboard += () => {                      // on the trigger's timer thread, as in the program
+                Interlocked.Increment(ref offers);
+                ReaderForm.Call(main, "_automaticUpdate_StartUpdateMaiboard");
+                Interlocked.Increment(ref updates);
+            };
             // The offer's OK/Cancel box is answered beforehand: this serial already accepted updates.
             ((List<string>)Field(trigger, "_device_serials_accepted")).Add(smp.system.device_serial);
-            Thread.Sleep(3000);
-            Assert.Equal(0, offers);                                    // the meter runs lastFirmware (1.73.0)
+            try {
+                Thread.Sleep(3000);
+                Assert.Equal(0, offers);                                // the meter runs lastFirmware (1.73.0)
 
-            var form = new FormUpdateFirmwareMainBoard(smp, true);
-            Call(form, "updateFirmware", HexFile("SMP2_170.HEX", "1.70.0"));
-            Assert.True(WaitFor(() => form.DialogResult == DialogResult.OK, 90000), _meter.output);
-            Assert.True(WaitFor(() => smp.system.fw_version == new FwVersionNumber(1, 70, 0, ' '), 10000), smp.system.fw_version.ToString());
-            Assert.True(WaitFor(() => offers > 0, 15000), "no update offer below lastFirmware");
+                _meter.Restart("--firmware 1.0.0");
+                Assert.True(WaitFor(() => updates > 0, 120000), "no update below lastFirmware: " + _meter.output);
+                Assert.Equal(new FwVersionNumber(AppSettings.Default.lastFirmware), smp.system.fw_version);
 
-            form = new FormUpdateFirmwareMainBoard(smp, true);                   // the file the accepted offer opens
-            using (new ReaderForm.Answerer())                                    // a refused file's message box fails below
-                Call(form, "updateFirmware", Path.Combine(ProgramDir, "content", "SMP2.HEX"));
-            Assert.True(WaitFor(() => form.DialogResult == DialogResult.OK, 90000), _meter.output);
-            Assert.True(WaitFor(() => smp.system.fw_version == new FwVersionNumber(AppSettings.Default.lastFirmware), 10000), smp.system.fw_version.ToString());
+                int connects = 0;
+                EventHandler<ConnectionEventArgs> count = (s, e) => { if (e.conn_status == ConnectionEventArgs.Status.Connected) Interlocked.Increment(ref connects); };
+                smp.comms.OnConnectionStateChanged += count;
+                _meter.Restart("");                                     // the meter leaves and comes back
+                Assert.True(WaitFor(() => connects > 0 && smp.comms.is_connected, 30000), "the meter is not seen again: " + _meter.output);
+                smp.comms.OnConnectionStateChanged -= count;
+            } finally {
+                ReaderForm.CloseAll();
+                File.Delete(hex);
+            }
         }
 
         [Fact]

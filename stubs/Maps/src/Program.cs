@@ -73,7 +73,8 @@ namespace Maps
             var parts = (s ?? "").Split(',');
             double lat, lng;
             if (parts.Length != 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
-                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lng))
+                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out lng)
+                || !double.IsFinite(lat) || !double.IsFinite(lng))
                 throw new FormatException("position '" + s + "'");
             return new[] { lat, lng };
         }

@@ -40,8 +40,9 @@ namespace RJCP.IO.Ports
         public int BytesToRead {
             get {
                 if (!IsOpen) return 0;
+                bool readable = _client.Client.Poll(0, SelectMode.SelectRead);
                 int available = _client.Available;
-                if (available == 0 && _client.Client.Poll(0, SelectMode.SelectRead)) device_lost = true;
+                if (available == 0 && readable) device_lost = true;
                 return available;
             }
         }
