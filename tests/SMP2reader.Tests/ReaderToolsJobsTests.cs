@@ -115,7 +115,7 @@ namespace SMP2reader.Tests
 
                 _meter.Restart("--firmware 1.0.0");
                 Assert.True(WaitFor(() => updates > 0, 120000), "no update below lastFirmware: " + _meter.output);
-                Assert.Equal(new FwVersionNumber(AppSettings.Default.lastFirmware), smp.system.fw_version);
+                Assert.True(WaitFor(() => smp.system.fw_version == new FwVersionNumber(AppSettings.Default.lastFirmware), 10000), smp.system.fw_version.ToString());
 
                 int connects = 0;
                 EventHandler<ConnectionEventArgs> count = (s, e) => { if (e.conn_status == ConnectionEventArgs.Status.Connected) Interlocked.Increment(ref connects); };
