@@ -12,10 +12,10 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Xml.Linq;
+using BigGustave;
 
 namespace Maps
 {
@@ -148,44 +148,14 @@ namespace Maps
             rgb[i] = r; rgb[i + 1] = g; rgb[i + 2] = b;
         }
 
-        // PNG: 8-bit RGB, each row with filter 0, zlib-compressed in one IDAT chunk.
         static byte[] Png(byte[] rgb, int w, int h)
         {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                for (int y = 0; y < h; y++) { z.WriteByte(0); z.Write(rgb, y * w * 3, w * 3); }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            var ihdr = new byte[13];
-            BigEndian(ihdr, 0, (uint)w); BigEndian(ihdr, 4, (uint)h);
-            ihdr[8] = 8; ihdr[9] = 2;
-            Chunk(png, "IHDR", ihdr);
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            var head = new byte[8];
-            BigEndian(head, 0, (uint)data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-            s.Write(head, 0, 8);
-            s.Write(data, 0, data.Length);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + data.Length; i++)
-            {
-                crc ^= i < 8 ? head[i] : data[i - 8];
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            var tail = new byte[4];
-            BigEndian(tail, 0, ~crc);
-            s.Write(tail, 0, 4);
-        }
-
-        static void BigEndian(byte[] b, int at, uint v)
-        {
-            b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v;
+            var png = PngBuilder.Create(w, h, false);
+            for (int i = 0; i < rgb.Length; i += 3)
+                png.SetPixel(rgb[i], rgb[i + 1], rgb[i + 2], i / 3 % w, i / 3 / w);
+            var file = new MemoryStream();
+            png.Save(file);
+            return file.ToArray();
         }
     }
 }
