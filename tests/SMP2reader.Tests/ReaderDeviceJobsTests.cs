@@ -318,22 +318,24 @@ namespace SMP2reader.Tests
                     (int)Math.Round(chart.ChartAreas[0].AxisX.ValueToPixelPosition(chart.Series["FFT"].Points[k].XValue)), (int)chart.ChartAreas[0].AxisY.ValueToPixelPosition(chart.Series["FFT"].Points[k].YValues[0]), 0) });
             Assert.True(bins.Rows[k].Selected, "bin " + k);
 
-            // Cancel: no page is asked for after it, so fewer rows than samples stay.
+            // Cancel, clicked (and confirmed) as the Cancel button shows with the first page: no page is
+            // asked for after it, so the first page's row alone stays.
             Smp2Reader other = ReaderForm.Open(smp, _meter.local_dir);
             LoadList(other);
             FieldInfo page = typeof(Database).GetField("limit_rows_measures", BindingFlags.Instance | BindingFlags.NonPublic);
             object rows = page.GetValue(smp.user_data);
             page.SetValue(smp.user_data, 1);
+            var cancel = ReaderForm.Get<Button>(other, "buttonCancelDownload");
+            cancel.VisibleChanged += (s, e) => { if (cancel.Visible) ReaderForm.Call(other, "buttonCancelDownload_Click", cancel, EventArgs.Empty); };
             try {
-                ReaderForm.Call(other, "listViewMeasurementSelectLine", Row(other, id));
-                var partial = ReaderForm.Get<DataGridView>(other, "GridViewSamples");
-                ReaderForm.Pump(() => partial.RowCount > 0, 10000, "no first page");
-                ReaderForm.Set(other, "_cancelGetSample", true);
-                ReaderForm.Pump(() => !ReaderForm.Get<bool>(other, "_MeasurementDownloadInProgress"), 10000, "download not ended");
+                using (new ReaderForm.Answerer(DialogResult.OK)) {
+                    ReaderForm.Call(other, "listViewMeasurementSelectLine", Row(other, id));
+                    ReaderForm.Pump(() => !ReaderForm.Get<bool>(other, "_MeasurementDownloadInProgress"), 10000, "download not ended");
+                }
                 Thread.Sleep(1000);
                 Application.DoEvents();
-                Assert.InRange(partial.RowCount, 1, t.Count - 1);
-                Assert.False(ReaderForm.Get<Button>(other, "buttonCancelDownload").Visible);
+                Assert.Equal(1, ReaderForm.Get<DataGridView>(other, "GridViewSamples").RowCount);
+                Assert.False(cancel.Visible);
             } finally {
                 page.SetValue(smp.user_data, rows);
             }
