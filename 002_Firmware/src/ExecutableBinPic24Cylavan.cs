@@ -1,5 +1,6 @@
 using FileSystem;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -60,9 +61,9 @@ namespace Firmware
             this._product_str = parts[1];
             this._fw_version = new FwVersionNumber(parts[2]);
             // Only parts 3 to 5 are used, for example "Aug 15 2018". A time token, if present, is
-            // ignored. Parsing uses the current culture, and the result depends only on the date
+            // ignored. Parsing uses the invariant culture, and the result depends only on the date
             // being parsed.
-            well_formatted = DateTime.TryParse(string.Format("{0} {1} {2}", parts[3], parts[4], parts[5]), out this._bin_date);
+            well_formatted = DateTime.TryParse(string.Format("{0} {1} {2}", parts[3], parts[4], parts[5]), CultureInfo.InvariantCulture, DateTimeStyles.None, out this._bin_date);
             this._bin_info_parsed = well_formatted;
           }
         }
