@@ -83,7 +83,10 @@ namespace PhysicsControls
             using (MemoryStream fft_ms = new MemoryStream())
             {
                 chartFft.SaveImage(fft_ms, ChartImageFormat.Bmp);
-                img = new Bitmap(fft_ms);
+                using (Bitmap stream_img = new Bitmap(fft_ms))
+                {
+                    img = new Bitmap(stream_img);
+                }
                 result = true;
             }
             return result;
@@ -325,7 +328,7 @@ namespace PhysicsControls
         private void GUI_UpdateTabLive()
         {
             // Nothing is redrawn until the averager holds at least one spectrum.
-            if (_averager != null && _averager.spectrum_count > 0)
+            if (_graphs_created && _averager != null && _averager.spectrum_count > 0)
             {
                 // Only the four spectrum lines are emptied here. Limit lines added through
                 // SeriesByNameAdd keep their points.
