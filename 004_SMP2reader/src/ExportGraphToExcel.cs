@@ -35,6 +35,7 @@ namespace SMP2_reader
 
 
         protected SLDocument sl;
+        private bool _saved;
         public ExportGraphToExcel(string exportPath,
                             string serial, string firmwareVersion, string model, 
                             string longDateTimeFormat, string longDateTimeFormatWithMillisecond, 
@@ -63,9 +64,10 @@ namespace SMP2_reader
                 exportSeriesFFT(_chart);
             }
             exportSaveFile(_exportPath);
-            // Must run after the save, because it opens the file already on disk; if the save
-            // failed, this call works on whatever file is at that path.
-            ExcelSetChartsToPaintEmptyCellsAsGaps(_exportPath);
+            // Must run after the save, because it opens the file already on disk; it is skipped
+            // if the save failed.
+            if (_saved)
+                ExcelSetChartsToPaintEmptyCellsAsGaps(_exportPath);
         }
 
         /// <summary>
@@ -157,9 +159,11 @@ namespace SMP2_reader
                     "Error", MessageBoxButtons.OKCancel);
             }
 
+            _saved = false;
             try
             {
                 sl.SaveAs(filename);
+                _saved = true;
             }
             catch (Exception ex)
             {
