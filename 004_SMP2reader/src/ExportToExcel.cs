@@ -22,6 +22,7 @@ namespace SMP2_reader
         bool valueAmCalculated = false;
 
         protected SLDocument sl;
+        private bool _saved;
         protected DataTable _SampleTable;
         protected string _currentDateFormat;
         protected string _longDateTimeFormat;
@@ -563,10 +564,9 @@ namespace SMP2_reader
                         case "pz":
                         case "h":
                         case "pdop":
-                            // A DBNull value is skipped with continue, so the column does not
-                            // advance. Later values in the row shift left and can end up under the
-                            // wrong title.
-                            if (_SampleTable.Rows[i][dc] is DBNull) continue;
+                            // A DBNull value leaves the cell blank but still advances the column,
+                            // so later values in the row stay under their titles.
+                            if (_SampleTable.Rows[i][dc] is DBNull) { column++; break; }
                             double tmp = (double)_SampleTable.Rows[i][dc];
                             sl.SetCellValue(line, column, tmp);
                             column++;
@@ -736,7 +736,7 @@ namespace SMP2_reader
                         case "pz":
                         case "h":
                         case "pdop":
-                            if (_SampleTable.Rows[i][dc] is DBNull) continue;
+                            if (_SampleTable.Rows[i][dc] is DBNull) { column++; break; }
                             double tmp = (double)_SampleTable.Rows[i][dc];
                             sl.SetCellValue(line, column, tmp);
                             column++;
@@ -1580,10 +1580,13 @@ namespace SMP2_reader
         /// Rewrites every chart part of an already saved workbook so that blank cells are drawn as
         /// gaps instead of zeros. The file must exist and must not be open elsewhere, because it is
         /// opened in update mode. Only the exact text `&lt;c:dispBlanksAs val="zero" /&gt;` is
-        /// matched, so any other spacing or attribute order is left unchanged.
+        /// matched, so any other spacing or attribute order is left unchanged. Nothing is done
+        /// when the last save failed.
         /// </summary>
         public void ExcelSetChartsToPaintEmptyCellsAsGaps(string filename)
         {
+            if (!_saved)
+                return;
             // In every chart part of the saved file, the 'dispBlanksAs' flag set to "zero"
             // is replaced by "gap", so that empty cells are not drawn as zero values.
             using (ZipArchive archive = ZipFile.Open(filename, ZipArchiveMode.Update))
@@ -1644,11 +1647,13 @@ namespace SMP2_reader
             {
                 MessageBox.Show(new Form() { TopMost = true }, string.Format(Resources.File_0_is_already_opened_please_close_it_and_click_OK, filename), "Error", MessageBoxButtons.OKCancel);
             }
+            _saved = false;
             try
             {
                 // Save errors are shown to the user and not rethrown. The gap rewrite that follows
-                // in exportMeasurement will then open whatever file exists at that path.
+                // is then skipped.
                 sl.SaveAs(filename);
+                _saved = true;
             }
             catch (Exception ex)
             {
