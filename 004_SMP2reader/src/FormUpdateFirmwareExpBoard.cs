@@ -68,6 +68,18 @@ namespace SMP2_reader
             _automatic = automatic;
 
             this.Shown += new EventHandler(FormUpdateFirmwareExpBoard_Shown);
+            this.Disposed += (s, e) => UnsubscribeEvents();
+        }
+
+        private void UnsubscribeEvents()
+        {
+            _smp.expansion_400k.OnDataUpdated -= OnExp400kDataUpdated;
+            ExpBoardProgramChanger updater = (ExpBoardProgramChanger)_smp.expansion_400k.updater;
+            updater.OnSetupCompleted -= updater_OnSetupComplete;
+            updater.OnSetupProgressReported -= updater_OnSetupProgressReported;
+            updater.OnFirmwareChanged -= new_firmware_OnFirmwareChanged;
+            updater.OnFirmwareDownloadProgressReported -= new_firmware_OnFirmwareDownloadProgressReported;
+            updater.OnFirmwareDownloadCompleted -= new_firmware_OnFirmwareDownloadComplete;
         }
 
         ~FormUpdateFirmwareExpBoard()

@@ -536,9 +536,11 @@ namespace SMP2_reader
         {
             _timer_live.PauseIfRunning();
 
-            FormUpdateFirmwareExpBoard f = new FormUpdateFirmwareExpBoard(_smp, automatic);
-            f.BringToFront();
-            f.ShowDialog();
+            using (FormUpdateFirmwareExpBoard f = new FormUpdateFirmwareExpBoard(_smp, automatic))
+            {
+                f.BringToFront();
+                f.ShowDialog();
+            }
             
             //Only start again if pause was due to OTA job
             if (_timer_live.Paused)
