@@ -218,7 +218,8 @@ namespace SMP2_reader
                                     newRow[indexValue++] = value;
                                     // Only a strictly better pdop replaces the stored fix. On
                                     // equal pdop the earlier position is kept.
-                                    if (((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).precision > value)
+                                    if (((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).precision > value
+                                        && !newRow.IsNull("laDouble") && !newRow.IsNull("loDouble") && !newRow.IsNull("h"))
                                     {
                                         //we keep last x,y,z (become un epoch dependant)
                                         ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).latitude = (double)newRow["laDouble"];
