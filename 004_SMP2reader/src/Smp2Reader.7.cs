@@ -78,7 +78,7 @@ namespace SMP2_reader
                 {
                     postData = "NumSerieSMP=" + TextBoxSerial.Text.ToString();
                     postData += "&User=" + Properties.Settings.Default.Control_server_user + "&Password=" + Properties.Settings.Default.Control_server_password;
-                    postData += "&DataHora=" + ((DateTime)TextBoxDate.Tag).ToString("yyyy/MM/dd HH:mm:ss");
+                    postData += "&DataHora=" + ((DateTime)TextBoxDate.Tag).ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     // Field, latitude and longitude are read from the Tag values, not the display
                     // text, and use invariant culture so the decimal separator is always a point.
                     postData += "&Mesura=" + Math.Round((double)TextBoxField.Tag, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -91,8 +91,8 @@ namespace SMP2_reader
                     // catch below.
                     postData += "&TipusSonda=" + TextBoxProbe.Text.ToString().Substring(4, 2);
                     postData += "&MesuraPuntual=1";
-                    postData += "&Direccio=" + textBoxCCAddress.Text.ToString();
-                    postData += "&Municipi=" + textBoxCCCity.Text.ToString();
+                    postData += "&Direccio=" + Uri.EscapeDataString(textBoxCCAddress.Text.ToString());
+                    postData += "&Municipi=" + Uri.EscapeDataString(textBoxCCCity.Text.ToString());
                     // Height is formatted with the current culture and the comma then swapped, so
                     // 1,5 m becomes 1.50 in both protocol versions.
                     postData += "&AlturaMesura=" + height.ToString("0.00").Replace(",", ".");
@@ -103,7 +103,7 @@ namespace SMP2_reader
                 {
                     // The send time is used both in DATE and in the CONTROL signature, so one
                     // captured value keeps the two in step.
-                    var date = DateTime.Now.ToString("yyyy/MM/dd,HH:mm:ss");
+                    var date = DateTime.Now.ToString("yyyy/MM/dd,HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     postData = "SERIAL=" + TextBoxSerial.Text.ToString();
                     postData += "&FW=" + _smp.system.fw_version.ToString();
                     postData += "&PROBE=" + TextBoxProbe.Text.ToString();
@@ -111,15 +111,15 @@ namespace SMP2_reader
                     postData += "&DATE=" + date;
                     // DATA carries the measurement time and the rounded field value joined by a
                     // comma, for example 2.35 V/m gives "...,12:00:00,2.35".
-                    postData += "&DATA=" + ((DateTime)TextBoxDate.Tag).ToString("yyyy/MM/dd,HH:mm:ss,");
+                    postData += "&DATA=" + ((DateTime)TextBoxDate.Tag).ToString("yyyy/MM/dd,HH:mm:ss,", System.Globalization.CultureInfo.InvariantCulture);
                     postData += Math.Round((double)TextBoxField.Tag, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     postData += "&UNITS=V/m";
                     postData += "&LAT=" + ((double)TextBoxGPSY.Tag).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     postData += "&LNG=" + ((double)TextBoxGPSX.Tag).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     postData += "&HEIGHT=" + height.ToString("0.00").Replace(",", ".");
                     postData += "&CONTROL=" + signature_generator(TextBoxSerial.Text, date);
-                    postData += "&DIRECTION=" + textBoxCCAddress.Text.ToString();
-                    postData += "&CITY=" + textBoxCCCity.Text.ToString();
+                    postData += "&DIRECTION=" + Uri.EscapeDataString(textBoxCCAddress.Text.ToString());
+                    postData += "&CITY=" + Uri.EscapeDataString(textBoxCCCity.Text.ToString());
                 }
 
 
@@ -171,8 +171,7 @@ namespace SMP2_reader
                     }
                 }
 
-                // The body is sent as UTF-8; the text fields are appended unescaped, so only the
-                // image part is percent-encoded.
+                // The body is sent as UTF-8; the address, city and image parts are percent-encoded.
                 byteAray = System.Text.Encoding.UTF8.GetBytes(postData);
 
                 request.ContentType = "application/x-www-form-urlencoded";
