@@ -66,7 +66,7 @@ namespace SMP2_reader
         /// </summary>
         private void buttonStartStopMeasurement_Click(object sender, EventArgs e)
         {
-            if (_answerLastStatus.sampling_mode == Probes.SamplingMode.SPATIAL_AVG)
+            if (_answerLastStatus != null && _answerLastStatus.sampling_mode == Probes.SamplingMode.SPATIAL_AVG)
             {
                 Form f = new Form() { TopMost = true };
                 MessageBox.Show(f,
@@ -93,7 +93,7 @@ namespace SMP2_reader
             // This is temporary text shown while the blocking command runs. Afterwards
             // setButtonMeasureState sets the final label, but only on success. On failure the
             // temporary text stays until the next state change.
-            if (_answerLastStatus.data_type == Probes.DataType.FREQUENTIAL)
+            if (_answerLastStatus != null && _answerLastStatus.data_type == Probes.DataType.FREQUENTIAL)
             {
                 buttonStartStopMeasurement.SetText(Properties.Resources.FFTSaving);
             }
@@ -319,8 +319,10 @@ namespace SMP2_reader
                                 using (MemoryStream ms = new MemoryStream())
                                 {
                                     chartLive.SaveImage(ms, System.Windows.Forms.DataVisualization.Charting.ChartImageFormat.Bmp);
-                                    Bitmap i = new Bitmap(ms);
-                                    v.Add(i);
+                                    using (Bitmap i = new Bitmap(ms))
+                                    {
+                                        v.Add(new Bitmap(i));
+                                    }
                                 }
                                 if (_answerLastStatus!=null && _answerLastStatus.data_type == Probes.DataType.FREQUENTIAL)
                                 {
@@ -360,7 +362,10 @@ namespace SMP2_reader
                     using (MemoryStream ms = new MemoryStream())
                     {
                         chart1.SaveImage(ms, System.Windows.Forms.DataVisualization.Charting.ChartImageFormat.Bmp);
-                        Clipboard.SetImage(new Bitmap(ms));
+                        using (Bitmap i = new Bitmap(ms))
+                        {
+                            Clipboard.SetImage(new Bitmap(i));
+                        }
                     }
                 }
             }
@@ -381,12 +386,11 @@ namespace SMP2_reader
         }
 
         /// <summary>
-        /// Selection follows the Up and Down keys. SelectedItems[0] assumes that some item is
-        /// selected.
+        /// Selection follows the Up and Down keys when some item is selected.
         /// </summary>
         private void listViewSnapshots_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 40 || e.KeyValue == 38)//Down and Up
+            if ((e.KeyValue == 40 || e.KeyValue == 38) && (sender as ListView).SelectedItems.Count > 0)//Down and Up
             {
                 _lineSnapshotsSelected = (sender as ListView).SelectedItems[0].Index;
                 pictureBoxScreenshotsShowPicture();
