@@ -236,11 +236,13 @@ namespace SMP2_reader
             
             else
             {
-                // Before the axis switches to logarithmic, the first point is removed and the axis
+                // Before the axis switches to logarithmic, a first point at zero or below is removed and the axis
                 // minimum is pinned to the new first point. SuppressExceptions keeps the chart
                 // from throwing on values a logarithmic axis cannot draw.
-                chartLive.Series[0].Points.RemoveAt(0);
-                chartLive.ChartAreas[0].AxisX.Minimum = chartLive.Series[0].Points[0].XValue;
+                if (chartLive.Series[0].Points.Count > 0 && chartLive.Series[0].Points[0].XValue <= 0)
+                    chartLive.Series[0].Points.RemoveAt(0);
+                if (chartLive.Series[0].Points.Count > 0)
+                    chartLive.ChartAreas[0].AxisX.Minimum = chartLive.Series[0].Points[0].XValue;
                 
                 chartLive.SuppressExceptions = true;
                 chartLive.ChartAreas[0].AxisX.IsLogarithmic = true;
