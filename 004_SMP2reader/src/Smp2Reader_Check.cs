@@ -370,7 +370,7 @@ namespace SMP2_reader
                 {
                     if (aux.Tag != null && infoListViewMeasurement.getMeasId(aux).ToString() == event_args.result_string)
                     {
-                        aux.Selected = true;
+                        listViewMeasurement.Invoke(new MethodInvoker(() => { aux.Selected = true; }));
                         Utils.GuiUtils.CallMethodThatUpdatesControlUI(tabControlMain, this.listViewMeasurementSelectLine, aux.Index);
                         break;
                     }
