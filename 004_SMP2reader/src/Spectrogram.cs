@@ -157,7 +157,7 @@ namespace SMP2_reader
             
             try
             {
-                for (int y = 0; y <= height; y++)
+                for (int y = 0; y < height; y++)
                 {
                     
                     if (y < _fftLeftSpect.Count)
