@@ -880,8 +880,10 @@ namespace Smp {
                     var sub_bytes = bytes.SubArray(send_ptr, bytes_to_send) ;
                     state = new CommsSerialPortAsyncOpState(comm_port, sub_bytes);
                     // Nested Async Begin-End pair, to avoid locking the entire send operation
-                    System.Threading.Thread thread = new Thread( () => BeginSerialPortWrite(state)) ;
+                    var chunk_state = state;
+                    System.Threading.Thread thread = new Thread( () => BeginSerialPortWrite(chunk_state)) ;
                     thread.Start() ;
+                    thread.Join() ;
                     send_ptr += sub_bytes.Length;
                 } while(send_ptr < bytes.Length && comm_port.IsOpen && !comm_port.IsDisposed );
 
