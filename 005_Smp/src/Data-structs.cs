@@ -270,7 +270,7 @@ namespace Smp
             try
             {
                 // -- Check that this is what we meant to get (just in case) --
-                if (string.Compare(Path.GetFileName(file_retr_response.file_name), Path.GetFileName(_local_path), true /* =ignore case */) == 0)
+                if (string.Compare(Path.GetFileName(file_retr_response.file_name), Path.GetFileName(_remote_path), true /* =ignore case */) == 0)
                 {
                     _exists_remotely = Utils.DataUtils.TriStateBool.Yes;
                     _remote_size_bytes = file_retr_response.file_size_bytes;
