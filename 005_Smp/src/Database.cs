@@ -383,9 +383,9 @@ namespace Smp
                 QueryOp new_op = new QueryOp(query, timeout_msec, _comms);
                 QueryOpEventArgs temp = new_op.RunBlocking();
 
-                // The reply columns are expected as strings. The cast and Rows[0] throw if the
-                // value is not a string or the table is empty.
-                if (temp.is_success && int.TryParse((string)temp.data.Rows[0][0], out result))
+                // The reply columns are expected as strings. The cast throws if the value is not
+                // a string; an empty table returns false.
+                if (temp.is_success && temp.data.Rows.Count > 0 && int.TryParse((string)temp.data.Rows[0][0], out result))
                 {
                     got = true;
                 }
@@ -466,8 +466,8 @@ namespace Smp
         }
         public void SetUnitH(Physics.FieldUnits.Units units, EventHandler<DataGotEventArgs> callback = null, int timeout_msec = 2000)
         {
-            // Units are written by enum name, unlike SetUnitE, which writes a number.
-            string query = "UPDATE " + CONFIG_TABLE + " SET setting=" + units.ToString() + " where param=\"data_display_unit_H\";";
+            // Units are written as a number, like SetUnitE, since the setting is read back as one.
+            string query = "UPDATE " + CONFIG_TABLE + " SET setting=" + ((int)units).ToString() + " where param=\"data_display_unit_H\";";
             QueryOp new_op = new QueryOp(query, timeout_msec, _comms, typeof(Int32), callback);
             new_op.RunNonBlocking();
         }
