@@ -63,7 +63,7 @@ namespace Smp
 
             // A failed transaction or a null reply both yield an empty Reply, so callers always
             // get non-null event args.
-            if (_comms.DoTransactionBlocking(_cmd, ref _answer) && (_answer != null))
+            if ((_comms != null) && _comms.DoTransactionBlocking(_cmd, ref _answer) && (_answer != null))
             {
                 event_args = new DeviceOperationEventArgs(_answer);
             }
@@ -91,7 +91,7 @@ namespace Smp
         {
             // Same fallback as RunBlocking: an empty Reply stands in for a failed transaction, so
             // handlers always receive an answer.
-            if (!_comms.DoTransactionBlocking(_cmd, ref _answer) || (_answer == null))
+            if ((_comms == null) || !_comms.DoTransactionBlocking(_cmd, ref _answer) || (_answer == null))
             {
                 _answer = new Reply();
             }
