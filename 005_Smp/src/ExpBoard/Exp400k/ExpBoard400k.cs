@@ -34,7 +34,7 @@ namespace Smp.ExpBoard.Exp400k
             result = -1;
             if (this._is_present)
             {
-                op_result = new DeviceOperation(new Smp2Commands.CommandExp400kGetTemperatureAlert(2000), _comms).RunBlocking();
+                op_result = new DeviceOperation(new Smp2Commands.CommandExp400kGetTemperatureAlert(timeout_msec), _comms).RunBlocking();
                 if (op_result.is_success)
                 {
                     if (op_result.answer.GetTypedResult<Smp2Commands.ReplyExp400kGetTemperatureAlert>(out reply))
