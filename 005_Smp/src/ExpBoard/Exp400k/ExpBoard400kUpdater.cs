@@ -76,6 +76,10 @@ namespace Smp.ExpBoard.Exp400k
                     this._new_bin_size_bytes = FileUtils.FileSize(this._new_bin_path);
 
                     good = this._in_ram_runner.SetNewProgram(updater_path, UPDATER_BAUDRATE);
+                    if (!good)
+                    {
+                        _change_in_progress = false;
+                    }
                 }
             }
             return good;
