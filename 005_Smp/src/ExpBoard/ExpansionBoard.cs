@@ -54,10 +54,14 @@ namespace Smp.ExpBoard
             if (new_baudrate != this.baudrate)
             {
                 result = new DeviceOperation(new Smp2Commands.CommandSetExpboardCommBaudrate(new_baudrate, 5000), _comms).RunBlocking();
-                // The cached baudrate is not updated here. It changes only on the next data load.
+                // The cached baudrate is updated when the board confirms the requested rate.
                 if (result.answer.GetTypedResult<Smp2Commands.ReplySetExpboardCommBaudrate>(out reply))
                 {
                     success = new_baudrate == reply.baudrate;
+                    if (success)
+                    {
+                        this._baudrate = reply.baudrate;
+                    }
                 }
             }
             return success;
