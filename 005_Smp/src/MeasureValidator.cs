@@ -603,6 +603,9 @@ namespace Smp
                     }
                 }
 
+                if (samples_in_db.Count == 0)
+                    return;
+
                 // log error all samples have wrong data
                 if (report.CountItem(MeasureCoherenceReport.Flags.InvalidPeakDataDetectedInValidPeakMeasure) == samples_in_db.Count)
                 {
