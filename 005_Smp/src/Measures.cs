@@ -116,8 +116,10 @@ namespace Smp
 			{
 				// The first cell is read as a string; anything that does not parse as a long, such
 				// as a max over an empty table, yields false.
-				if (long.TryParse((string)args.data.Rows[0][0], out id))
+				long parsed_id;
+				if (long.TryParse(Convert.ToString(args.data.Rows[0][0]), out parsed_id))
 				{
+					id = parsed_id;
 					success = true;
 				}
 			}
