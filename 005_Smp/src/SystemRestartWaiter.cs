@@ -37,7 +37,7 @@ namespace Smp
 			timeout_sec = Math.Max(0, timeout_sec);
 
 			// The interval is in milliseconds; a 30 s timeout gives 30000.
-			timeout_timer = new System.Timers.Timer(timeout_sec * 1000);
+			timeout_timer = new System.Timers.Timer(Math.Max(1, timeout_sec * 1000));
 			timeout_timer.Elapsed += OnTimeoutTimerTick;
 			timeout_timer.AutoReset = false;		// one-shot
 			_timeout_hit = false;
