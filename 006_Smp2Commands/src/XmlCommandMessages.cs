@@ -139,11 +139,11 @@ namespace Smp2Commands
         public CommandExp400kSetOffsetBoard(double x, double y, double z, int timeout_msec = 5000) :
             base(CMD_STR, timeout_msec)
         {
-            // The doubles are formatted with the current culture, so the decimal separator sent
-            // depends on the machine's locale.
-            this.SetParameter("x", x.ToString());
-            this.SetParameter("y", y.ToString());
-            this.SetParameter("z", z.ToString());
+            // The doubles are formatted with the invariant culture, so the decimal separator sent
+            // does not depend on the machine's locale.
+            this.SetParameter("x", x.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            this.SetParameter("y", y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            this.SetParameter("z", z.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -844,15 +844,15 @@ namespace Smp2Commands
         /// <summary>
         /// The offset board vector.
         /// </summary>
-        public float x { get { return base.ParseTag(TAG_X, -1); } }
+        public float x { get { return base.ParseTag(TAG_X, -1f); } }
         /// <summary>
         /// The offset board vector.
         /// </summary>
-        public float y { get { return base.ParseTag(TAG_Y, -1); } }
+        public float y { get { return base.ParseTag(TAG_Y, -1f); } }
         /// <summary>
         /// The offset board vector.
         /// </summary>
-        public float z { get { return base.ParseTag(TAG_Z, -1); } }
+        public float z { get { return base.ParseTag(TAG_Z, -1f); } }
 
         internal ReplyExp400kSetOffsetBoard(XmlReply xml_reply)
             : base(xml_reply)
