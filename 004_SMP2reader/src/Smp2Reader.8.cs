@@ -522,8 +522,10 @@ namespace SMP2_reader
             _timer_live.PauseIfRunning();
 
             //into this function will be executed all kind of tests: Used only for harware test
-            FormMWC f = new FormMWC(_smp);
-            f.ShowDialog(this);
+            using (FormMWC f = new FormMWC(_smp))
+            {
+                f.ShowDialog(this);
+            }
 
             //Only start again if pause was due to MWC job
             if (_timer_live.Paused)

@@ -62,9 +62,18 @@ namespace Smp2Controls
             ((DataUpdater)_smp.system).OnDataUpdated += new Action<object>(system_OnDataUpdated);
             ((DataUpdater)_smp.probe).OnDataUpdated += new Action<object>(probe_OnDataUpdated);
             Click += new EventHandler(ButtonAutozeroBB_Click);
+            Disposed += new EventHandler(ButtonAutozeroBroadband_Disposed);
 
             SetUi();
             GetAutozeroStatus();
+        }
+
+        private void ButtonAutozeroBroadband_Disposed(object sender, EventArgs e)
+        {
+            _closing = true;
+            _smp.comms.OnConnectionStateChanged -= comms_OnConnectionStateChanged;
+            ((DataUpdater)_smp.system).OnDataUpdated -= system_OnDataUpdated;
+            ((DataUpdater)_smp.probe).OnDataUpdated -= probe_OnDataUpdated;
         }
 
         private void GetAutozeroStatus()
