@@ -45,7 +45,7 @@ namespace Smp2Controls
         private bool _zero_status_valid;
 
         /// <summary>
-        /// Set only from the finalizer; after that no further status threads are started, which
+        /// Set from Dispose and the finalizer; after that no further status threads are started, which
         /// ends the retry chain.
         /// </summary>
         private bool _closing;
@@ -208,6 +208,13 @@ namespace Smp2Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && _smp != null)
+            {
+                _closing = true;
+                _smp.comms.OnConnectionStateChanged -= comms_OnConnectionStateChanged;
+                ((DataUpdater)_smp.probe).OnDataUpdated -= probe_OnDataUpdated;
+                _smp.probe.OnNewMeasurementStatus -= probe_OnNewMeasurementStatus;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
