@@ -27,12 +27,20 @@ namespace Smp2Controls
             _smp.probe.OnNewMeasurementStatus += new Action<ReplyMeasureStatus>(probe_OnNewMeasurementStatus);
             ((DataUpdater)_smp.system).OnDataUpdated += new Action<object>(system_OnDataUpdated);
             Click += new EventHandler(Button_Click);
+            Disposed += new EventHandler(ButtonResetMaxHold_Disposed);
 
             // Start firing off commands.
             _smp.probe.GetMeasurementStatus(null, 5000);
         }
 
         ~ButtonResetMaxHold() { }
+
+        private void ButtonResetMaxHold_Disposed(object sender, EventArgs e)
+        {
+            _smp.comms.OnConnectionStateChanged -= new EventHandler<ConnectionEventArgs>(comms_OnConnectionStateChanged);
+            _smp.probe.OnNewMeasurementStatus -= new Action<ReplyMeasureStatus>(probe_OnNewMeasurementStatus);
+            ((DataUpdater)_smp.system).OnDataUpdated -= new Action<object>(system_OnDataUpdated);
+        }
 
         private void SetUi(ReplyMeasureStatus measurement_status)
         {
