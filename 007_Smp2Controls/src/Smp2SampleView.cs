@@ -163,8 +163,8 @@ namespace Smp2Controls
         void GUI_SetControlSizesAndLocations()
         {
             probeSampleGraph1.Top = this.linkLabelClearChart.Bottom + 5;
-            // The graph fills the parent's height below its top edge, not this control's height.
-            probeSampleGraph1.Height = Parent.Height - probeSampleGraph1.Top;
+            // The graph fills this control's height below its top edge.
+            probeSampleGraph1.Height = this.ClientSize.Height - probeSampleGraph1.Top;
         }
 
         void OnSampleDataUpdated(ProbeCalibData sample)
