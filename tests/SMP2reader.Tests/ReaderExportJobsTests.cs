@@ -5,12 +5,14 @@ using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -130,6 +132,7 @@ namespace SMP2reader.Tests
             List<DataTable> tables = Field<List<DataTable>>(form, "_SamplesTable");
             ((infoListViewMeasurement)items[0].Tag).latitude = 41.3874;      // a GPS position for the first
             ((infoListViewMeasurement)items[0].Tag).longitude = 2.1686;
+            tables[items[0].Index].Rows[0]["x"] = DBNull.Value;               // an axis value the meter did not give
             AppSettings.Default.localPath = _dir;
             AppSettings.Default.exportMapInExcel = true;                      // the Settings dialog's "Insert a map"
             using (Process maps = StartMaps())
@@ -150,6 +153,9 @@ namespace SMP2reader.Tests
                 {
                     AssertMeasurementSheet(file, wb.Worksheet("Report"), Name(items[i]), tables[items[i].Index], i == 1);
                     Assert.True(i == 1 || wb.Worksheet("Report").Pictures.Any(p => p.OriginalWidth == 180 && p.OriginalHeight == 180), "no map");
+                    if (i == 0)                                                   // y stays under its title after the missing x
+                        Assert.Equal((double)tables[items[0].Index].Rows[0]["y"],
+                            wb.Worksheet("Report").Row(80).CellsUsed().Single(c => c.GetString() == "y").CellBelow().GetDouble());
                 }
             }
             using (var wb = new XLWorkbook(one))
@@ -260,11 +266,14 @@ namespace SMP2reader.Tests
 
                 Assert.Equal("DEVICE NOT EXIST", Send(form));
                 File.WriteAllText(devices, smp.system.device_serial + "\n");
-                Assert.Equal("OK", Send(form));
+                Field<TextBox>(form, "textBoxCCAddress").Text += " & 171";            // the user adds the next number
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");    // a PC that writes dates with dots
+                try { Assert.Equal("OK", Send(form)); }
+                finally { CultureInfo.DefaultThreadCurrentCulture = null; }
 
-                string upload = File.ReadAllLines(Path.Combine(received, "uploads.jsonl")).Single();
+                string upload = Regex.Unescape(File.ReadAllLines(Path.Combine(received, "uploads.jsonl")).Single());
                 foreach (string field in new[] { "\"SERIAL\":\"" + smp.system.device_serial + "\"", "\"LAT\":\"41.3874\"", "\"LNG\":\"2.1686\"",
-                                                 "\"DIRECTION\":\"Street 39, 169\"", "\"CITY\":\"Cell 41N 002E\"", "\"DATA\":\"" })
+                                                 "\"DIRECTION\":\"Street 39, 169 & 171\"", "\"CITY\":\"Cell 41N 002E\"", "\"DATA\":\"" })
                     Assert.Contains(field, upload);
                 Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Directory.GetFiles(received, "*.png").Single()));
                 form.Dispose();

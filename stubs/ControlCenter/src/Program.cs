@@ -81,7 +81,7 @@ namespace ControlCenter
         // What a request without an upload gets: the v1 server checks the user first, the v2 server the data.
         static string Greeting() { return protocol == 1 ? "User validation error" : "NO DATA RECEIVED"; }
 
-        // The reader appends text fields unescaped and only percent-encodes the picture.
+        // The reader percent-encodes the address, the city and the picture.
         static Dictionary<string, string> ParseForm(string body)
         {
             var form = new Dictionary<string, string>();
