@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SMP2reader.Tests
 {
-    /// <summary>The 007 controls and the measurement validator (005) against the meter stand-in.</summary>
+    /// <summary>The Smp2Controls controls and the measurement validator (Smp) against the meter stand-in.</summary>
     public class ControlsTests : IClassFixture<Wp15MeterStandIn>
     {
         private readonly SMP2 smp;

@@ -29,7 +29,7 @@ using AppSettings = SMP2_reader.Properties.Settings;
 namespace SMP2reader.Tests
 {
     /// <summary>
-    /// The reader's Excel exports and control-centre upload (004) on measurements logged on the meter
+    /// The reader's Excel exports and control-centre upload (SMP2_reader) on measurements logged on the meter
     /// stand-in. The main form is built (not shown) and filled through its own list and download methods.
     /// </summary>
     public class ReaderExportJobsTests : IClassFixture<MeterStandIn>

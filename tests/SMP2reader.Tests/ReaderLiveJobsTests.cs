@@ -19,7 +19,7 @@ namespace SMP2reader.Tests
 {
     /// <summary>
     /// The Live tab (issue 11, jobs 3 and 4): the main form's live handlers, run on a form that is
-    /// not shown, against the meter stand-in with its WP10 probe, and the 004 rules the live view rests on.
+    /// not shown, against the meter stand-in with its WP10 probe, and the SMP2_reader rules the live view rests on.
     /// </summary>
     public class ReaderLiveJobsTests : IClassFixture<MeterStandIn>
     {

@@ -223,7 +223,7 @@ namespace SMP2reader.Tests
                 // Under Mono a <userSettings> block in the program's .config makes Save write an empty user.config.
                 var config = new System.Xml.XmlDocument();
                 config.Load(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Smp2Reader).Assembly.CodeBase).LocalPath),
-                    "../../../../../004_SMP2reader/app.config")));
+                    "../../../../../SMP2_reader/app.config")));
                 Assert.Equal(0, config.GetElementsByTagName("userSettings").Count);
             } finally {
                 s.GPS_format = gps;

@@ -1,4 +1,4 @@
-// Stand-in for the ELF header reader that 002_Firmware/src/ExecutableArmAxf.cs calls (the shape of a
+// Stand-in for the ELF header reader that Firmware/src/ExecutableArmAxf.cs calls (the shape of a
 // Kaitai Struct elf.ksy parser, with the lowercase `bits`/`endian` fix). Only the identification
 // bytes and e_machine are offered; the parsing is handed on to ELFSharp.
 using System;
