@@ -1,7 +1,7 @@
 namespace ProbeSpecs
 {
     /// <summary>
-    /// Sensor kinds and identifiers; declared for the aliases of SMP2_reader/src/Smp2Reader.2.cs.
+    /// Sensor kinds and identifiers; declared for the aliases of SMP2_reader/src/Smp2Reader.MeasurementList.cs.
     /// </summary>
     public class Sensor
     {

@@ -29,7 +29,7 @@ namespace SMP2reader.Tests
             Assert.Equal(1024L.ToString("N0"), string.Format(new FileSizeFormatProvider(), "{0:N0}", 1024L));
         }
 
-        // Seconds given as int, float, double, or a numeric string (Smp2Reader.B passes int.ToString()).
+        // Seconds given as int, float, double, or a numeric string (Smp2Reader.DownloadAndPolling passes int.ToString()).
         [Theory]
         [InlineData(0.5f, "0.5sec")]
         [InlineData(60, "60sec")]

@@ -1,5 +1,5 @@
 // Stand-in for the control-centre web server (remote monitoring) that the SMP2 reader's "Send to
-// control center" talks to (Smp2Reader.6 checkControlCenterVersion/signature_generator, Smp2Reader.7
+// control center" talks to (Smp2Reader.ControlCenter checkControlCenterVersion/signature_generator, Smp2Reader.SendAndExport
 // buttonCCSendControlCenter_Click). Serves http://127.0.0.1:PORT/comm/smp/ only:
 //   GET  -> "NO DATA RECEIVED" (protocol 2, default) or "User validation error" (--protocol 1);
 //           the reader picks its upload format from that text.
