@@ -50,8 +50,8 @@ namespace PhysicsControls
             // until the graph has been built by the third handler.
             this.VisibleChanged += new EventHandler(OnPlaceControlsEvent);
             this.VisibleChanged += new EventHandler(OnShownSubscribeToParentResizing);
-            this.VisibleChanged += new EventHandler(ProbeSampleGraph_VisibleChanged);
-            this.Resize += new EventHandler(ProbeSampleGraph_Resize);
+            this.VisibleChanged += new EventHandler(SpectrumAveragerViewerControl_VisibleChanged);
+            this.Resize += new EventHandler(SpectrumAveragerViewerControl_Resize);
         }
 
         ~SpectrumAveragerViewerControl()
@@ -173,7 +173,7 @@ namespace PhysicsControls
         }
         #endregion
 
-        private void ProbeSampleGraph_VisibleChanged(object sender, EventArgs e)
+        private void SpectrumAveragerViewerControl_VisibleChanged(object sender, EventArgs e)
         {
             if (this.Visible)
             {
@@ -189,7 +189,7 @@ namespace PhysicsControls
             }
         }
 
-        private void ProbeSampleGraph_Resize(object sender, EventArgs e)
+        private void SpectrumAveragerViewerControl_Resize(object sender, EventArgs e)
         {
             GuiUtils.CallMethodThatUpdatesControlUI(this, GUI_PlaceControls);
         }

@@ -93,7 +93,7 @@ namespace SMP2_reader {
 
             progressBarFirmwareUpdate.Maximum = _expected_update_time_s;
             _smp2.UpdateFirmware(filename, OnFileDownloadProgressReported, null);
-            _smp2.OnFirmwareBurnStarted += my_copy_smp2_OnFirmwareBurnStarted;
+            _smp2.OnFirmwareBurnStarted += _smp2_OnFirmwareBurnStarted;
             
             _update_in_progress = true;
             GuiUtils.SetText(labelInformation, String.Format(Resources.Uploading_firmware, Settings.Default.SMP2));
@@ -107,7 +107,7 @@ namespace SMP2_reader {
         /// bar and the tick count restart here for the timed phase. Setting the uploaded flag makes
         /// a later disconnect count as expected instead of as an abort.
         /// </summary>
-        void my_copy_smp2_OnFirmwareBurnStarted() {
+        void _smp2_OnFirmwareBurnStarted() {
             TimeSpan time_up = (DateTime.Now - _process_step_init_time);
             DebugUtils.Trace("Main board firmware update - Upload done: " + time_up.Minutes.ToString() + ":" + time_up.Seconds.ToString());
             _process_step_init_time = DateTime.Now;
@@ -146,16 +146,16 @@ namespace SMP2_reader {
             _update_timer_tick_count++;
             // The interval cancels out, so the value equals the tick count, which is elapsed
             // seconds since the burn started.
-            int timer_show_percentage = (_update_timer_tick_count * FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC/ FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC);
-            GuiUtils.SetProgressBarValue(progressBarFirmwareUpdate, (int)timer_show_percentage);
+            int elapsed_s = (_update_timer_tick_count * FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC/ FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC);
+            GuiUtils.SetProgressBarValue(progressBarFirmwareUpdate, (int)elapsed_s);
 
-            if (timer_show_percentage > _expected_update_time_s / 2) {
+            if (elapsed_s > _expected_update_time_s / 2) {
                 GuiUtils.SetText(labelInformation, String.Format(Resources.Writing_firmware, Settings.Default.SMP2));
             }
 
             // Gives up if the device has not reported back within the estimate plus 80 s. For
             // example, with a 40 s estimate this happens at tick 121.
-            if (timer_show_percentage > _expected_update_time_s + 80) {
+            if (elapsed_s > _expected_update_time_s + 80) {
                 if (_update_in_progress) {
                     _update_in_progress = false;
                     _update_timer.Enabled = false;

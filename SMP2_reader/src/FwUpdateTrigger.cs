@@ -58,8 +58,8 @@ namespace SMP2_reader
         private void checkUpdateNeeded()
         {
             ProbeSpecs.Probes.ProbeLicenseType asonic_license = _smp.system.licenses.probe_license_type;
-            FwVersionNumber FW_REQUIRED_290_AND_METER = new FwVersionNumber(Properties.Settings.Default.lastFirmware);
-            FwVersionNumber FW_EXP_REQUIRED_290_AND_METER = new FwVersionNumber(Properties.Settings.Default.lastExpBoardFirmware);
+            FwVersionNumber required_main_fw = new FwVersionNumber(Properties.Settings.Default.lastFirmware);
+            FwVersionNumber required_exp_fw = new FwVersionNumber(Properties.Settings.Default.lastExpBoardFirmware);
 
             // While any of these hold, the check re-arms itself and polls every 2 s for as long as
             // the condition lasts.
@@ -83,9 +83,9 @@ namespace SMP2_reader
             }
 
             // if current fw is lower than needed, update main board
-            if (_smp.system.fw_version < FW_REQUIRED_290_AND_METER)
+            if (_smp.system.fw_version < required_main_fw)
             {
-                DebugUtils.Trace("FwUpdateTrigger - Should update main board to {0} or newer", FW_REQUIRED_290_AND_METER);
+                DebugUtils.Trace("FwUpdateTrigger - Should update main board to {0} or newer", required_main_fw);
                 StartUpdateIfAccepted(30, StartUpdateMaiboard);
                 return;
             }
@@ -95,15 +95,15 @@ namespace SMP2_reader
                 asonic_license == ProbeSpecs.Probes.ProbeLicenseType.Asonic_517)
             {
                 // exp board required                        
-                if (_smp.expansion_400k.version < FW_EXP_REQUIRED_290_AND_METER)
+                if (_smp.expansion_400k.version < required_exp_fw)
                 {
-                    DebugUtils.Trace("FwUpdateTrigger - Should update expansion board board to {0} or newer", FW_EXP_REQUIRED_290_AND_METER);
+                    DebugUtils.Trace("FwUpdateTrigger - Should update expansion board board to {0} or newer", required_exp_fw);
                     StartUpdateIfAccepted(10, StartUpdateExpBoard);
                     return;
                 }
             }
 
-            DebugUtils.Trace("FwUpdateTrigger - Device up to date, fw {0} (+{1}) >= {2} (+{3})", _smp.system.fw_version, _smp.expansion_400k.version, FW_REQUIRED_290_AND_METER, FW_EXP_REQUIRED_290_AND_METER);
+            DebugUtils.Trace("FwUpdateTrigger - Device up to date, fw {0} (+{1}) >= {2} (+{3})", _smp.system.fw_version, _smp.expansion_400k.version, required_main_fw, required_exp_fw);
         }
 
 

@@ -448,7 +448,7 @@ namespace SMP2_reader
             resources.ApplyResources(this.buttonLiveMaxhold, "buttonLiveMaxhold");
             this.buttonLiveMaxhold.Name = "buttonLiveMaxhold";
             this.buttonLiveMaxhold.UseVisualStyleBackColor = true;
-            this.buttonLiveMaxhold.Click += new System.EventHandler(this.buttonLifeMaxhold_Click);
+            this.buttonLiveMaxhold.Click += new System.EventHandler(this.buttonLiveMaxhold_Click);
             // 
             // groupBoxLiveFieldValues
             // 
@@ -546,7 +546,7 @@ namespace SMP2_reader
             resources.ApplyResources(this.button1, "button1");
             this.button1.Name = "button1";
             this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.button1.Click += new System.EventHandler(this.buttonLiveLogAxis_Click);
             // 
             // buttonFreeze
             // 
@@ -746,7 +746,7 @@ namespace SMP2_reader
             resources.GetString("listBoxLimit.Items8")});
             resources.ApplyResources(this.listBoxLimit, "listBoxLimit");
             this.listBoxLimit.Name = "listBoxLimit";
-            this.listBoxLimit.MouseDown += new System.Windows.Forms.MouseEventHandler(this.listBoxExpansionLimit_MouseDown);
+            this.listBoxLimit.MouseDown += new System.Windows.Forms.MouseEventHandler(this.listBoxLimit_MouseDown);
             // 
             // buttonLiveReset_FAKE
             // 
@@ -1249,7 +1249,7 @@ namespace SMP2_reader
             this.chart1.Series.Add(series3);
             this.chart1.MouseClick += new System.Windows.Forms.MouseEventHandler(this.chart1_MouseClick);
             this.chart1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.chart1_MouseDown);
-            this.chart1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.chart1_MouseMove_1);
+            this.chart1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.chart1_MouseMove);
             this.chart1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.chart1_MouseUp);
             // 
             // splitContainer1
@@ -1409,7 +1409,7 @@ namespace SMP2_reader
             // 
             resources.ApplyResources(this.updateExpBoardToolStripMenuItem, "updateExpBoardToolStripMenuItem");
             this.updateExpBoardToolStripMenuItem.Name = "updateExpBoardToolStripMenuItem";
-            this.updateExpBoardToolStripMenuItem.Click += new System.EventHandler(this.updateToolStripMenuItem_Click);
+            this.updateExpBoardToolStripMenuItem.Click += new System.EventHandler(this.updateExpBoardToolStripMenuItem_Click);
             // 
             // testToolStripMenuItem1
             // 

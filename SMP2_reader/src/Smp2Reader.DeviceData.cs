@@ -177,7 +177,7 @@ namespace SMP2_reader
             return -1;
         }
 
-        private void chart1_MouseMove_1(object sender, MouseEventArgs e)
+        private void chart1_MouseMove(object sender, MouseEventArgs e)
         {
             Point location = e.Location;
             // Repeated move events at the same pixel are ignored, so the tooltip is not rebuilt

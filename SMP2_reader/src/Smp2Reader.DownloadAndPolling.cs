@@ -37,8 +37,8 @@ namespace SMP2_reader {
 			// An empty or null page is retried once with GetSamples(..., 2000, 5) from the same
 			// offset. A second empty page in a row ends this measurement's download.
 			if (data_table == null || data_table.Rows.Count == 0) {
-				if (_parchBugGetSamples == false) {
-					_parchBugGetSamples = true;
+				if (_emptySamplesPageRetried == false) {
+					_emptySamplesPageRetried = true;
 					_smp.user_data.GetSamples(meas_id, _offset_last_samples_result, this.OnQuerySamplesCompleteNoGui, 2000, 5);
 				} else {
 					var n = _measurementToDownload[0].SubItems[listViewMeasurement.Columns.IndexOfKey("samples")].Text;
@@ -53,7 +53,7 @@ namespace SMP2_reader {
 			}
 			// A page with rows resets the single-retry flag, so each later empty page again gets
 			// one retry.
-			_parchBugGetSamples = false;
+			_emptySamplesPageRetried = false;
 			if (listViewMeasurement.InvokeRequired) {
 				listViewMeasurement.Invoke(new MethodInvoker(() => {
 
@@ -120,8 +120,8 @@ namespace SMP2_reader {
 					if (listViewMeasurement.Items.Count == 0) {
 						return;
 					}
-					String prueba = _ItemMeasureSelected.SubItems[listViewMeasurement.Columns.IndexOfKey("samples")].Text;
-					if ((prueba == "FFT") || (prueba == "") || ((_SamplesTable[_ItemMeasureSelectedIndex] != null) && (_SamplesTable[_ItemMeasureSelectedIndex].Rows.Count == ((infoListViewMeasurement)_ItemMeasureSelected.Tag).samples))) {
+					String samples_text = _ItemMeasureSelected.SubItems[listViewMeasurement.Columns.IndexOfKey("samples")].Text;
+					if ((samples_text == "FFT") || (samples_text == "") || ((_SamplesTable[_ItemMeasureSelectedIndex] != null) && (_SamplesTable[_ItemMeasureSelectedIndex].Rows.Count == ((infoListViewMeasurement)_ItemMeasureSelected.Tag).samples))) {
 						FillSampleHeaderSafe();
 					}
 					else {
@@ -138,7 +138,7 @@ namespace SMP2_reader {
 				GuiUtils.HideControl(this.buttonCancelDownload);
 				return;
 			}
-			_parchBugGetSamples = false;
+			_emptySamplesPageRetried = false;
 
 			// The last row's first column becomes the offset that the next GetSamples call
 			// continues from.
@@ -329,7 +329,7 @@ namespace SMP2_reader {
 		/// </summary>
 		private void RetrieveNewLiveData(int timeout_ms = 1000) {
 			bool taken = false;
-			bool tich = false;
+			bool status_tick = false;
 			try {
 				// If the previous tick still holds the lock after timeout_ms, this tick is skipped
 				// rather than queued.
@@ -385,8 +385,8 @@ namespace SMP2_reader {
 
 						GuiUtils.SetText(this.labelLiveDate, DateTime.Now.ToString());
 
-						tich = !tich;
-						if (tich) {
+						status_tick = !status_tick;
+						if (status_tick) {
 							if (this._mode == UI.administration) {
 								_tab_probe.ReloadProbeInfo();
 							}

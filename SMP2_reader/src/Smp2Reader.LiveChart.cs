@@ -225,7 +225,7 @@ namespace SMP2_reader
             GuiUtils.SetControlVisibility(listViewLiveChartLimitLines, !listViewLiveChartLimitLines.Visible);
         }
         
-        private void button1_Click_1(object sender, EventArgs e)
+        private void buttonLiveLogAxis_Click(object sender, EventArgs e)
         {
             if (chartLive.ChartAreas[0].AxisX.IsLogarithmic)
             {
@@ -255,14 +255,14 @@ namespace SMP2_reader
         /// </summary>
         void GUI_ResizeSpectromgram()
         {
-            System.Windows.Forms.DataVisualization.Charting.ChartArea caDst;
+            System.Windows.Forms.DataVisualization.Charting.ChartArea caSrc;
             if (chartLive.Visible)
             {
-                caDst = chartLive.ChartAreas[0];
+                caSrc = chartLive.ChartAreas[0];
             }
             else if (spectrumAveragerViewerControl_Live.Visible)
             {
-                caDst = spectrumAveragerViewerControl_Live.ChartAreas[0];
+                caSrc = spectrumAveragerViewerControl_Live.ChartAreas[0];
             }
             else
             {
@@ -271,11 +271,11 @@ namespace SMP2_reader
 
             // NaN means the axis limits are still automatic, so there is no pixel range to copy
             // yet.
-            if (double.IsNaN(caDst.AxisX.Minimum) || double.IsNaN(caDst.AxisX.Maximum))
+            if (double.IsNaN(caSrc.AxisX.Minimum) || double.IsNaN(caSrc.AxisX.Maximum))
                 return;
 
-            var gx0 = caDst.AxisX.ValueToPixelPosition(caDst.AxisX.Minimum);
-            var gx1 = caDst.AxisX.ValueToPixelPosition(caDst.AxisX.Maximum);
+            var gx0 = caSrc.AxisX.ValueToPixelPosition(caSrc.AxisX.Minimum);
+            var gx1 = caSrc.AxisX.ValueToPixelPosition(caSrc.AxisX.Maximum);
             
             // The pixel offset is relative to the chart, so the chart's own location is added to
             // place the picture in the shared container.

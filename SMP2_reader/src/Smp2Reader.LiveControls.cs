@@ -429,7 +429,7 @@ namespace SMP2_reader
         /// clicking empty list space does nothing. Live polling is paused meanwhile and restarted
         /// only if this method paused it.
         /// </summary>
-        private void listBoxExpansionLimit_MouseDown(object sender, MouseEventArgs e)
+        private void listBoxLimit_MouseDown(object sender, MouseEventArgs e)
         {
             if (_smp.probe.limits.Count != 0) //if there are limits
             {
@@ -555,7 +555,7 @@ namespace SMP2_reader
             }
         }
 
-        private void updateToolStripMenuItem_Click(object sender, EventArgs e)
+        private void updateExpBoardToolStripMenuItem_Click(object sender, EventArgs e)
         {
             _automaticUpdate.messageShowBatteryAndProbeWarningBeforeUpdate();
             launchUpdateExpBoardFirmware();
@@ -675,7 +675,7 @@ namespace SMP2_reader
         /// The Tag holds the name of the current averaging mode, and the click switches between
         /// MAXHOLD and LINEAR.
         /// </summary>
-        private void buttonLifeMaxhold_Click(object sender, EventArgs e)
+        private void buttonLiveMaxhold_Click(object sender, EventArgs e)
         {
             if (((string)buttonLiveMaxhold.Tag == WP10_common.FFTAvg.MAXHOLD.ToString()))
                 _smp.probe.SetExp400kFFTAvg(WP10_common.FFTAvg.LINEAR);

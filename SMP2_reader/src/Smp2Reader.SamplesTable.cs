@@ -333,15 +333,15 @@ namespace SMP2_reader
                 ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).samples);
                 foreach (DataRow row in dataToAdd.Rows)
                 {
-                    double fft_result;
+                    double frequency;
                     double x = 0, y = 0, z = 0;
                     if (getDoubleInvariant(row["f"], out value))
                     {
-                        fft_result = value;
+                        frequency = value;
                     }
                     else
                     {
-                        fft_result = id_num * res;
+                        frequency = id_num * res;
                     }
                     // id_num is incremented before the PBP5 check, so "id_num < 3" skips the first
                     // two bins.
@@ -349,7 +349,7 @@ namespace SMP2_reader
                     // A frequency of exactly -1 marks the summary record. Its peak and rms totals
                     // and axes are stored on the measurement, each set to 0 when absent, and no
                     // table row is added for it.
-                    if (fft_result == -1)
+                    if (frequency == -1)
                     { //read data for last epoch (special)
                         if (getDoubleInvariant(row["t_p"], out value))
                         {
@@ -428,18 +428,18 @@ namespace SMP2_reader
                         {
                             DataRow newRow = dt.NewRow();
                             int indexValue = 0;
-                            double time;
-                            newRow[indexValue++] = fft_result;
+                            double total;
+                            newRow[indexValue++] = frequency;
                             newRow["unit"] = FieldUnits.GetUnitString(((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).units);
-                            time = 0;
+                            total = 0;
                             if (getDoubleInvariant(row["t"], out value))
                             {
-                                time = FieldUnits.convertFieldFromDefaultUnit(value, getUnits(listViewMeasurement.Items[index]));
+                                total = FieldUnits.convertFieldFromDefaultUnit(value, getUnits(listViewMeasurement.Items[index]));
                             }
                             // Values of zero or below are raised to 1e-6, which keeps them
                             // positive; this matters if the chart uses a logarithmic axis.
-                            if (time <= 0) time = 0.000001;
-                            newRow[indexValue++] = time;
+                            if (total <= 0) total = 0.000001;
+                            newRow[indexValue++] = total;
                             //if channel
                             if (getDoubleInvariant(row["x"], out value))
                             {
@@ -477,14 +477,14 @@ namespace SMP2_reader
                                 newRow["y"] = double.NaN;
                                 newRow["z"] = double.NaN;
                             }
-                            if (time < ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).min)
-                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).min = time;
+                            if (total < ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).min)
+                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).min = total;
                             // Using >= means that on equal maxima the highest frequency reaching
                             // that value is recorded as maxFrequency.
-                            if (time >= ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).max)
+                            if (total >= ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).max)
                             {
-                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).max = time;
-                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).maxFrequency = fft_result;
+                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).max = total;
+                                ((infoListViewMeasurement)listViewMeasurement.Items[index].Tag).maxFrequency = frequency;
                             }
                             if (getDoubleInvariant(row["pdop"], out value))
                             {
@@ -513,14 +513,14 @@ namespace SMP2_reader
                             }
                             if (updateChart)
                             {
-                                GuiUtils.chartAddPointInSerie(chart1, "FFT", fft_result, time);
+                                GuiUtils.chartAddPointInSerie(chart1, "FFT", frequency, total);
                                 // x is at least 1e-6 once channels are present and stays 0 without
                                 // them, so this test tells whether channels exist.
                                 if (x != 0)
                                 {
-                                    GuiUtils.chartAddPointInSerie(chart1, "x", fft_result, x);
-                                    GuiUtils.chartAddPointInSerie(chart1, "y", fft_result, y);
-                                    GuiUtils.chartAddPointInSerie(chart1, "z", fft_result, z);
+                                    GuiUtils.chartAddPointInSerie(chart1, "x", frequency, x);
+                                    GuiUtils.chartAddPointInSerie(chart1, "y", frequency, y);
+                                    GuiUtils.chartAddPointInSerie(chart1, "z", frequency, z);
                                 }
                                 else
                                 {

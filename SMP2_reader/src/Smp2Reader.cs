@@ -113,7 +113,7 @@ namespace SMP2_reader
         private infoListViewMeasurement _ItemMeasureSelectedTag;
         private Utils.PausableTimer _timer_live;
         private bool _MeasurementDownloadInProgress = false;
-        private bool _parchBugGetSamples = false;
+        private bool _emptySamplesPageRetried = false;
         private int _ItemMeasureSelectedIndex = -1;
         private int _lineSnapshotsSelected = -1;
 

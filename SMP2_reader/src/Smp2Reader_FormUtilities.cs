@@ -350,20 +350,20 @@ namespace SMP2_reader
         {
             // Free space is counted against a fixed capacity of 1,000,000 samples and floored at
             // 0. For example, 250,000 used gives 750,000 free.
-            long samples_numberAux = Math.Max(1000000  - _samplesNumber, 0);
-            long samples_usedAux = _samplesNumber;
+            long samples_free = Math.Max(1000000  - _samplesNumber, 0);
+            long samples_used = _samplesNumber;
 
             // Both values are divided by 10 together until they fit in an int. This keeps the pie
             // proportions the same.
-            while (samples_numberAux > Int32.MaxValue || samples_usedAux > Int32.MaxValue)
+            while (samples_free > Int32.MaxValue || samples_used > Int32.MaxValue)
             {
-                samples_numberAux /= 10;
-                samples_usedAux /= 10;
+                samples_free /= 10;
+                samples_used /= 10;
             }
 
             Dictionary<string, int> spaceUsage = new Dictionary<string, int> {
-                                                { "Free",  (int)samples_numberAux },
-                                                { "Used",  (int)samples_usedAux }
+                                                { "Free",  (int)samples_free },
+                                                { "Used",  (int)samples_used }
                                             };
 
             chartDiskUse.Series[0].Points.Clear();

@@ -110,7 +110,7 @@ namespace SMP2_reader
 
             double min = double.MaxValue;
             double max = double.MinValue;
-            double peak = 0;
+            double range = 0;
 
 
             if (height > _maxHeightLeftSpect)
@@ -145,15 +145,15 @@ namespace SMP2_reader
             if (min < 0 || max < 0)
             {
                 if (min < 0 && max < 0)
-                    peak = max - min;
+                    range = max - min;
                 else
-                    peak = Math.Abs(min) + max;
+                    range = Math.Abs(min) + max;
             }
             else
             {
-                peak = max - min;
+                range = max - min;
             }
-            _range = peak;
+            _range = range;
             
             try
             {
@@ -167,7 +167,7 @@ namespace SMP2_reader
                             // column index scales by the latest FFT length; if an older row is
                             // shorter, the exception is caught below and the rest is not drawn.
                             double amplitude = ((double[])_fftLeftSpect[_fftLeftSpect.Count - y - 1])[(int)(((double)_fftLeft.Length / (double)width) * x)];
-                            int[] i = GetColorRGB(min, max, peak, amplitude, true);
+                            int[] i = GetColorRGB(min, max, range, amplitude, true);
 
                             ((Bitmap)pictureBox.Image).SetPixel(x, y, Color.FromArgb(i[0], i[1], i[2]));
                         }

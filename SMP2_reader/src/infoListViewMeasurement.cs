@@ -174,17 +174,17 @@ namespace SMP2_reader {
         protected int _field;
         public EmData.Filtering fieldType {
             get {
-                return _fieldStaticVariable;
+                return _fieldType;
             }
             set {
                 // The value is compared with 0 as an enum, so any negative value cast to the enum
                 // is dropped.
                 if (value >= 0) {
-                    _fieldStaticVariable = value;
+                    _fieldType = value;
                 }
             }
         }
-        protected EmData.Filtering _fieldStaticVariable;
+        protected EmData.Filtering _fieldType;
 
         //Probe variables
         public int probeVersion {

@@ -245,7 +245,7 @@ namespace Smp
             if (measure != null && measure.is_valid && probe_data != null && probe_data.is_valid)
             {
                 // max and min are on samples, lowest id is on samples:
-                QueryOp op = new QueryOp("SELECT " +
+                QueryOp stats_op = new QueryOp("SELECT " +
                                             "COUNT(*) AS sample_count, " +
                                             "MIN(id) AS sample_lowest_id, " +
                                             "MAX(t) AS rms_max, " +
@@ -255,20 +255,20 @@ namespace Smp
                                             "MIN(t_p) AS p_min, " +
                                             "MAX(gps_id) AS gps_max_id " +
                                             "FROM Samples WHERE meas_id = " + measure.id.ToString(), 10000, comms);
-                QueryOpEventArgs answer_1 = op.RunBlocking();
+                QueryOpEventArgs stats_answer = stats_op.RunBlocking();
 
                 // Rows with gps_id 0 are left out, so the minimum is the lowest real GPS link;
                 // gps_max_id needs no such filter because MAX ignores the zeros.
-                QueryOp op_1 = new QueryOp("SELECT MIN(gps_id) AS gps_min_id FROM Samples WHERE gps_id != 0 AND meas_id = " + measure.id.ToString(), 10000, comms);
-                QueryOpEventArgs answer_2 = op_1.RunBlocking();
+                QueryOp gps_min_op = new QueryOp("SELECT MIN(gps_id) AS gps_min_id FROM Samples WHERE gps_id != 0 AND meas_id = " + measure.id.ToString(), 10000, comms);
+                QueryOpEventArgs gps_min_answer = gps_min_op.RunBlocking();
 
                 
                 // do not care for failure of finding min gps_id. set to 0 in that case
                 try
                 {
                     // seek answer:
-                    if (!answer_2.is_success || answer_2.data.Rows.Count < 1 ||
-                        !Int64.TryParse((string)answer_2.data.Rows[0]["gps_min_id"], NumberStyles.Number, _number_format, out gps_min_id))
+                    if (!gps_min_answer.is_success || gps_min_answer.data.Rows.Count < 1 ||
+                        !Int64.TryParse((string)gps_min_answer.data.Rows[0]["gps_min_id"], NumberStyles.Number, _number_format, out gps_min_id))
                     {
                         // A failed query, no row, or a non-number result such as SQL NULL gives 0,
                         // so the GPS count then covers every id up to gps_max_id.
@@ -283,43 +283,43 @@ namespace Smp
                 }
 
                 // if it has parsed this far all values where parsed correctly:
-                if (answer_1.is_success && answer_1.data.Rows.Count == 1 &&
-                    Int64.TryParse((string)answer_1.data.Rows[0]["sample_count"], NumberStyles.Number, _number_format, out sample_count) &&
-                    Int64.TryParse((string)answer_1.data.Rows[0]["sample_lowest_id"], NumberStyles.Number, _number_format, out lowest_sample) &&
-                    float.TryParse((string)answer_1.data.Rows[0]["rms_max"], NumberStyles.Number, _number_format, out rms_max) &&
-                    float.TryParse((string)answer_1.data.Rows[0]["rms_min"], NumberStyles.Number, _number_format, out rms_min) &&
-                    float.TryParse((string)answer_1.data.Rows[0]["rms_avg_max"], NumberStyles.Number, _number_format, out rms_avg_max) &&
-                    float.TryParse((string)answer_1.data.Rows[0]["p_max"], NumberStyles.Number, _number_format, out p_max) &&
-                    float.TryParse((string)answer_1.data.Rows[0]["p_min"], NumberStyles.Number, _number_format, out p_min) &&
-                    Int64.TryParse((string)answer_1.data.Rows[0]["gps_max_id"], NumberStyles.Number, _number_format, out gps_max_id))
+                if (stats_answer.is_success && stats_answer.data.Rows.Count == 1 &&
+                    Int64.TryParse((string)stats_answer.data.Rows[0]["sample_count"], NumberStyles.Number, _number_format, out sample_count) &&
+                    Int64.TryParse((string)stats_answer.data.Rows[0]["sample_lowest_id"], NumberStyles.Number, _number_format, out lowest_sample) &&
+                    float.TryParse((string)stats_answer.data.Rows[0]["rms_max"], NumberStyles.Number, _number_format, out rms_max) &&
+                    float.TryParse((string)stats_answer.data.Rows[0]["rms_min"], NumberStyles.Number, _number_format, out rms_min) &&
+                    float.TryParse((string)stats_answer.data.Rows[0]["rms_avg_max"], NumberStyles.Number, _number_format, out rms_avg_max) &&
+                    float.TryParse((string)stats_answer.data.Rows[0]["p_max"], NumberStyles.Number, _number_format, out p_max) &&
+                    float.TryParse((string)stats_answer.data.Rows[0]["p_min"], NumberStyles.Number, _number_format, out p_min) &&
+                    Int64.TryParse((string)stats_answer.data.Rows[0]["gps_max_id"], NumberStyles.Number, _number_format, out gps_max_id))
                 {
                     // now get the gps datapoint and min count:
                     try
                     {
                         // Counts GPS rows in the id range linked from this measure's samples, e.g.
                         // ids 120..180 with no gaps gives 61.
-                        QueryOp op_2 = new QueryOp("SELECT COUNT(*) AS gps_count FROM GpsSamples WHERE id >= " + gps_min_id.ToString() +
+                        QueryOp gps_count_op = new QueryOp("SELECT COUNT(*) AS gps_count FROM GpsSamples WHERE id >= " + gps_min_id.ToString() +
                                                      " AND id <= " + gps_max_id.ToString(), 10000, comms);
-                        QueryOpEventArgs answer_3 = op_2.RunBlocking();
+                        QueryOpEventArgs gps_count_answer = gps_count_op.RunBlocking();
 
                         // if it has parsed this far all values where parsed correctly:
-                        if (answer_3.is_success && answer_3.data.Rows.Count == 1 &&
-                            Int64.TryParse((string)answer_3.data.Rows[0]["gps_count"], out num_gps) &&
+                        if (gps_count_answer.is_success && gps_count_answer.data.Rows.Count == 1 &&
+                            Int64.TryParse((string)gps_count_answer.data.Rows[0]["gps_count"], out num_gps) &&
                             num_gps > 0)
                         {
                             // we have at least 1 gps datapoints, find best one:
-                            QueryOp op_3 = new QueryOp("SELECT id FROM GpsSamples " +
+                            QueryOp gps_best_op = new QueryOp("SELECT id FROM GpsSamples " +
                                                         "WHERE pdop = (SELECT MIN(pdop) AS min_pdop FROM GpsSamples " +
                                                         "WHERE id >=" + gps_min_id.ToString() + " AND id <= " + gps_max_id.ToString() + ") " +
                                                         "AND id >=" + gps_min_id.ToString() + " AND id <= " + gps_max_id.ToString() + " LIMIT 1",
                                                         10000, comms);
                             // Picks one row with the lowest pdop in the same id range; when
                             // several share that value, LIMIT 1 returns any one of them.
-                            QueryOpEventArgs answer_4 = op_3.RunBlocking();
+                            QueryOpEventArgs gps_best_answer = gps_best_op.RunBlocking();
 
-                            if (answer_4.is_success && answer_4.data.Rows.Count > 0)
+                            if (gps_best_answer.is_success && gps_best_answer.data.Rows.Count > 0)
                             {
-                                Int64.TryParse((string)answer_4.data.Rows[0]["id"], out gps_best_sample);
+                                Int64.TryParse((string)gps_best_answer.data.Rows[0]["id"], out gps_best_sample);
                                 // Set only when the best-sample lookup returned a row; without it,
                                 // every GPS field is reset below.
                                 is_exact = true;

@@ -138,8 +138,8 @@ namespace Smp
 			long current_id;
 
 			int nb_ids_already_collected = 0;
-			QueryOpEventArgs qoea;
-			DateTime UTC_operation_start = DateTime.Now;
+			QueryOpEventArgs page_result;
+			DateTime operation_start = DateTime.Now;
 			double elapsed_msec;
 
 			measure_ids = new List<long>();
@@ -155,25 +155,25 @@ namespace Smp
 					timeout_msec,
 					_comms);
 
-				qoea = query.RunBlocking();
-				if (qoea.is_success)
+				page_result = query.RunBlocking();
+				if (page_result.is_success)
 				{
 					success = true;
 
 					// Update nb of ids collected
-					nb_ids_already_collected += qoea.data.Rows.Count;
-					current_batch_nb_ids = qoea.data.Rows.Count;
+					nb_ids_already_collected += page_result.data.Rows.Count;
+					current_batch_nb_ids = page_result.data.Rows.Count;
 
 					// Add current batch of ids to list
 					for (int i = 0; i < current_batch_nb_ids; i++)
 					{
-						if (long.TryParse((string)qoea.data.Rows[i][0], out current_id))
+						if (long.TryParse((string)page_result.data.Rows[i][0], out current_id))
 						{
 							measure_ids.Add(current_id);
 						}
 					}
 				}
-				elapsed_msec = (DateTime.Now - UTC_operation_start).TotalMilliseconds;
+				elapsed_msec = (DateTime.Now - operation_start).TotalMilliseconds;
 			}	// ... while batch is 100, there might be more ids to collect, move to next batch
 			// A batch shorter than 100 means the table is exhausted. A failed query also stops the
 			// loop, leaving the ids gathered so far in the list.

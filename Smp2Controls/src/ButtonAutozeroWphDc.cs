@@ -129,7 +129,7 @@ namespace Smp2Controls
         {
             bool visible = false;
             bool enabled = true;
-            Color BackColor = Color.Gray;
+            Color back_color = Color.Gray;
             // Uses the same three conditions as GetZeroStatusThread, so the button is visible
             // exactly when polling is active.
             if (_smp.comms.is_connected && _smp.probe.info_is_valid && _smp.probe.definition.p_type == ProbeType.SCD_WPH_DC_POL)
@@ -141,20 +141,20 @@ namespace Smp2Controls
                     {
                         case OffsetStatus.Busy:
                             enabled = false;
-                            BackColor = Color.Orange;
+                            back_color = Color.Orange;
                             break;
                         case OffsetStatus.NotValid:
                             enabled = false;
                             break;
                         case OffsetStatus.Valid:
-                            BackColor = Color.LightGreen;
+                            back_color = Color.LightGreen;
                             break;
                         case OffsetStatus.Warning:
                         case OffsetStatus.Unknown:
-                            BackColor = Color.LightYellow;
+                            back_color = Color.LightYellow;
                             break;
                         default:
-                            BackColor = Color.IndianRed;
+                            back_color = Color.IndianRed;
                             break;
                     }
                 }
@@ -164,7 +164,7 @@ namespace Smp2Controls
             // A hidden button keeps its previous colour and enabled state.
             if (visible == true)
             {
-                GuiUtils.SetControlBackcolor(this, BackColor);
+                GuiUtils.SetControlBackcolor(this, back_color);
                 GuiUtils.SetControlEnabledState(this, enabled);
             }
         }

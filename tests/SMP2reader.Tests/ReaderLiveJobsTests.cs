@@ -89,7 +89,7 @@ namespace SMP2reader.Tests
             Handler(form, "buttonExpansionFieldE_Click", null, EventArgs.Empty);
             Handler(form, "buttonExpansionFilter1Hz_Click", null, EventArgs.Empty);
             Handler(form, "buttonLiveStaticField_Click", null, EventArgs.Empty);
-            Handler(form, "buttonLifeMaxhold_Click", null, EventArgs.Empty);
+            Handler(form, "buttonLiveMaxhold_Click", null, EventArgs.Empty);
             var span = (ComboBox)Field(form, "comboBoxExpBoardSpan");
             span.Items.Add(Probes.Span.S40);
             span.SelectedIndex = 0;
@@ -151,7 +151,7 @@ namespace SMP2reader.Tests
             object viewer = Field(form, "spectrumAveragerViewerControl_Live");                  // its chart is made when it first shows
             viewer.GetType().GetMethod("GUI_CreateGraph", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewer, null);
             Handler(form, "Live_ProcessNewCmdProbeFftGet", frame());
-            Handler(form, "button1_Click_1", null, EventArgs.Empty);
+            Handler(form, "buttonLiveLogAxis_Click", null, EventArgs.Empty);
             Handler(form, "Live_ProcessNewCmdProbeFftGet", frame());
             var live = (Chart)Field(form, "chartLive");
             live.SaveImage(new MemoryStream(), ChartImageFormat.Bmp);
