@@ -219,10 +219,10 @@ namespace PhysicsControls
             {
                 // Positions are percentages of the chart. The plot area fills everything below the
                 // top 5 %.
-                var ch_x = chartFft.ChartAreas[CHART_AREA_NAME].Position.X = 0; // X
-                var ch_w = chartFft.ChartAreas[CHART_AREA_NAME].Position.Width = 100; // WIDTH
-                var ch_y = chartFft.ChartAreas[CHART_AREA_NAME].Position.Y = 5; // Y
-                var ch_h = chartFft.ChartAreas[CHART_AREA_NAME].Position.Height = 95; // HEIGHT
+                chartFft.ChartAreas[CHART_AREA_NAME].Position.X = 0; // X
+                chartFft.ChartAreas[CHART_AREA_NAME].Position.Width = 100; // WIDTH
+                chartFft.ChartAreas[CHART_AREA_NAME].Position.Y = 5; // Y
+                chartFft.ChartAreas[CHART_AREA_NAME].Position.Height = 95; // HEIGHT
 
                 chartFft.Titles[0].Position.Auto = false;
                 var ti_x = chartFft.Titles[0].Position.X = 1; // X
@@ -256,8 +256,6 @@ namespace PhysicsControls
 
         private void GUI_chartLiveFFTinit(Axis fft_axis)
         {
-            var description = string.Empty;
-
             GUI_chartLiveClear();
             chartFft.Series[0].XValueType = ChartValueType.Double;
             chartFft.ChartAreas[0].AxisX.Interval = double.NaN;

@@ -39,7 +39,7 @@ namespace SMP2_reader
                 bool working = false;
                 try
                 {
-                    working = ((ExpBoardProgramChanger)_smp.expansion_400k.updater).is_working;
+                    working = _smp.expansion_400k.updater.is_working;
                 }
                 catch {
                     // dismiss errors
@@ -58,11 +58,11 @@ namespace SMP2_reader
             _counter = 0;
             // set up events
             _smp.expansion_400k.OnDataUpdated += OnExp400kDataUpdated;
-            ((ExpBoardProgramChanger)_smp.expansion_400k.updater).OnSetupCompleted += updater_OnSetupComplete;
-            ((ExpBoardProgramChanger)_smp.expansion_400k.updater).OnSetupProgressReported += updater_OnSetupProgressReported;
-            ((ExpBoardProgramChanger)_smp.expansion_400k.updater).OnFirmwareChanged += new_firmware_OnFirmwareChanged;
-            ((ExpBoardProgramChanger)_smp.expansion_400k.updater).OnFirmwareDownloadProgressReported += new_firmware_OnFirmwareDownloadProgressReported;
-            ((ExpBoardProgramChanger)_smp.expansion_400k.updater).OnFirmwareDownloadCompleted += new_firmware_OnFirmwareDownloadComplete;
+            _smp.expansion_400k.updater.OnSetupCompleted += updater_OnSetupComplete;
+            _smp.expansion_400k.updater.OnSetupProgressReported += updater_OnSetupProgressReported;
+            _smp.expansion_400k.updater.OnFirmwareChanged += new_firmware_OnFirmwareChanged;
+            _smp.expansion_400k.updater.OnFirmwareDownloadProgressReported += new_firmware_OnFirmwareDownloadProgressReported;
+            _smp.expansion_400k.updater.OnFirmwareDownloadCompleted += new_firmware_OnFirmwareDownloadComplete;
             
             // done automatically if automatic==true
             _automatic = automatic;
@@ -74,7 +74,7 @@ namespace SMP2_reader
         private void UnsubscribeEvents()
         {
             _smp.expansion_400k.OnDataUpdated -= OnExp400kDataUpdated;
-            ExpBoardProgramChanger updater = (ExpBoardProgramChanger)_smp.expansion_400k.updater;
+            ExpBoardProgramChanger updater = _smp.expansion_400k.updater;
             updater.OnSetupCompleted -= updater_OnSetupComplete;
             updater.OnSetupProgressReported -= updater_OnSetupProgressReported;
             updater.OnFirmwareChanged -= new_firmware_OnFirmwareChanged;
@@ -108,7 +108,7 @@ namespace SMP2_reader
 
             // If an update is already running, only the path and error flag change; no second
             // transfer starts and _counter is not incremented.
-            if (!((ExpBoardProgramChanger)_smp.expansion_400k.updater).is_working)
+            if (!_smp.expansion_400k.updater.is_working)
             {
                 GuiUtils.DisableControl(buttonUpdate);
 
@@ -120,7 +120,7 @@ namespace SMP2_reader
                 GuiUtils.SetProgressBarValue(progressBarWithColorTransfer, 0);
                 GuiUtils.SetText(labelExpBoardTransferProgress, "0%");
 
-                ((ExpBoardProgramChanger)_smp.expansion_400k.updater).SetNewProgram(firmware_path, 4000000);
+                _smp.expansion_400k.updater.SetNewProgram(firmware_path, 4000000);
                 // The counter advances only when a transfer actually starts, so an early return
                 // above does not use up a retry.
                 _counter += 1;
@@ -132,9 +132,9 @@ namespace SMP2_reader
 	    {
 		  try
 		  {
-			if (((ExpBoardProgramChanger)_smp.expansion_400k.updater).is_working)
+			if (_smp.expansion_400k.updater.is_working)
 			{
-                ((ExpBoardProgramChanger)_smp.expansion_400k.updater).CancelFirmwareChange();
+                _smp.expansion_400k.updater.CancelFirmwareChange();
                 _firmware_update_error = true;
                 DebugUtils.Trace("Expansion board: firmware update cancelled");
 			}
@@ -311,7 +311,7 @@ namespace SMP2_reader
 	    {
             // Green means the updater is still working after setup and moves on to transfer; light
             // coral means it stopped.
-            GuiUtils.SetControlForecolor(progressBarWithColorSetup, ((ExpBoardProgramChanger)_smp.expansion_400k.updater).is_working ? Color.Green : Color.LightCoral);
+            GuiUtils.SetControlForecolor(progressBarWithColorSetup, _smp.expansion_400k.updater.is_working ? Color.Green : Color.LightCoral);
             GuiUtils.SetProgressBarValue(progressBarWithColorSetup, 100);
             GuiUtils.SetText(labelExpBoardSetUpProgress, "100%");
 	    }

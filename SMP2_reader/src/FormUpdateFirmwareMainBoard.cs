@@ -147,7 +147,7 @@ namespace SMP2_reader {
             // The interval cancels out, so the value equals the tick count, which is elapsed
             // seconds since the burn started.
             int elapsed_s = (_update_timer_tick_count * FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC/ FormUpdateFirmwareMainBoard.UPDATE_TIMER_INTERVAL_MSEC);
-            GuiUtils.SetProgressBarValue(progressBarFirmwareUpdate, (int)elapsed_s);
+            GuiUtils.SetProgressBarValue(progressBarFirmwareUpdate, elapsed_s);
 
             if (elapsed_s > _expected_update_time_s / 2) {
                 GuiUtils.SetText(labelInformation, String.Format(Resources.Writing_firmware, Settings.Default.SMP2));

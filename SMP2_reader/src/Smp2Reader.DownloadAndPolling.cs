@@ -41,7 +41,6 @@ namespace SMP2_reader {
 					_emptySamplesPageRetried = true;
 					_smp.user_data.GetSamples(meas_id, _offset_last_samples_result, this.OnQuerySamplesCompleteNoGui, 2000, 5);
 				} else {
-					var n = _measurementToDownload[0].SubItems[listViewMeasurement.Columns.IndexOfKey("samples")].Text;
 					GuiUtils.SetProgressBarValue(toolStripProgressBarDownload, 100);
 					// Removing the head before calling downloadMeasurementPending lets that method
 					// start on the next queued measurement.
@@ -214,7 +213,6 @@ namespace SMP2_reader {
 		}
 
 		private void GridViewSamples_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e) {
-			var col = e.ColumnIndex;
 		}
 
 		/// <summary>

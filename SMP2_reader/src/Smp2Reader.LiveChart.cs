@@ -138,7 +138,7 @@ namespace SMP2_reader
                             // is shifted by the number of bin steps before the first shown X. For
                             // example, a first X of 1000 Hz and a spacing of 250 Hz add 4, so
                             // point 10 becomes device bin 14.
-                            index += (int)Math.Round((double)FFTfirstValue / distanceBetweenPointsX, 0);
+                            index += (int)Math.Round(FFTfirstValue / distanceBetweenPointsX, 0);
                             _smp.lcd.SetCursorInFFT(index, null, TIMER_LIVE_FAST_PERIOD_MS);
                         }
                     }

@@ -491,7 +491,7 @@ namespace SMP2_reader
             Point pt = ((ListView)sender).PointToClient(Control.MousePosition);
             ListViewHitTestInfo hit = ((ListView)sender).HitTest(pt);
             if (hit.Item == null) return;
-            int col = (int)(hit.Item.SubItems.IndexOf(hit.SubItem));
+            int col = hit.Item.SubItems.IndexOf(hit.SubItem);
             int row = hit.Item.Index;
             //if not click on check arror
             if (col == 0)

@@ -46,7 +46,6 @@ namespace SMP2_reader
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Exception ex = (Exception)e.ExceptionObject;
             DebugUtils.Trace("Unhandled exception captured in AppDomain.");
             // The process is ended right after tracing, so no error dialog is shown and no later
             // code runs after an unhandled exception.

@@ -72,7 +72,7 @@ namespace SMP2_reader
 
                 request.Method = "POST";
                 string postData = "";
-                byte[] byteAray, image;
+                byte[] byteAray;
                 Stream dataStream;
                 if (cc_version == 1)
                 {
@@ -773,7 +773,6 @@ namespace SMP2_reader
             if (e.Location == _chartPointMouseDown)
             {
                 System.Drawing.Point position = e.Location;
-                var results = chart1.HitTest(position.X, position.Y, false, ChartElementType.DataPoint);
 
                 // Timer Interval
                 var result = chart1.HitTest(e.X, e.Y);

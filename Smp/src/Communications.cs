@@ -184,11 +184,9 @@ namespace Smp {
             bool ret_val = false;
 
             USBClassLibrary.UsbVirtualComPort active_port = null;
-            bool ports_active = false;
             bool failed_to_acquire_port = false ;
             if(is_connected) {
                 try {
-                    ports_active = true ;
 
                     // Each attempt re-resolves the active port, because a disconnect between
                     // attempts can change or clear it. The loop also stops as soon as no port can

@@ -446,11 +446,11 @@ namespace Smp
             _p_max                      = reply.peak_max;
             _p_min                      = reply.peak_min;
             _limit_instant_max_pc       = reply.limit_instant_max_pc;
-            _gps_count                  = (Int64)reply.gps_num_samples;
-            _gps_lowest_id              = (Int64)reply.gps_lowest_entry_id;
-            _gps_best_sample_id         = (Int64)reply.gps_best_entry_id;
-            _sample_count               = (Int64)reply.samples_count;
-            _sample_lowest_id           = (Int64)reply.samples_lowest_entry_id;
+            _gps_count                  = reply.gps_num_samples;
+            _gps_lowest_id              = reply.gps_lowest_entry_id;
+            _gps_best_sample_id         = reply.gps_best_entry_id;
+            _sample_count               = reply.samples_count;
+            _sample_lowest_id           = reply.samples_lowest_entry_id;
 
             _data_is_valid = true;
         }

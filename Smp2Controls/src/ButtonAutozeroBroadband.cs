@@ -59,8 +59,8 @@ namespace Smp2Controls
         {
             _smp = smp;
             _smp.comms.OnConnectionStateChanged += new EventHandler<ConnectionEventArgs>(comms_OnConnectionStateChanged);
-            ((DataUpdater)_smp.system).OnDataUpdated += new Action<object>(system_OnDataUpdated);
-            ((DataUpdater)_smp.probe).OnDataUpdated += new Action<object>(probe_OnDataUpdated);
+            _smp.system.OnDataUpdated += new Action<object>(system_OnDataUpdated);
+            _smp.probe.OnDataUpdated += new Action<object>(probe_OnDataUpdated);
             Click += new EventHandler(ButtonAutozeroBB_Click);
             Disposed += new EventHandler(ButtonAutozeroBroadband_Disposed);
 
@@ -72,8 +72,8 @@ namespace Smp2Controls
         {
             _closing = true;
             _smp.comms.OnConnectionStateChanged -= comms_OnConnectionStateChanged;
-            ((DataUpdater)_smp.system).OnDataUpdated -= system_OnDataUpdated;
-            ((DataUpdater)_smp.probe).OnDataUpdated -= probe_OnDataUpdated;
+            _smp.system.OnDataUpdated -= system_OnDataUpdated;
+            _smp.probe.OnDataUpdated -= probe_OnDataUpdated;
         }
 
         private void GetAutozeroStatus()

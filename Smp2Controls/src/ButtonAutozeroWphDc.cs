@@ -67,7 +67,7 @@ namespace Smp2Controls
             InitializeComponent();
             _smp = smp;
             _smp.comms.OnConnectionStateChanged += comms_OnConnectionStateChanged;
-            ((DataUpdater)_smp.probe).OnDataUpdated += probe_OnDataUpdated;
+            _smp.probe.OnDataUpdated += probe_OnDataUpdated;
             _smp.probe.OnNewMeasurementStatus += probe_OnNewMeasurementStatus;
 
             this.Click += ButtonWphDcZero_Click;
@@ -212,7 +212,7 @@ namespace Smp2Controls
             {
                 _closing = true;
                 _smp.comms.OnConnectionStateChanged -= comms_OnConnectionStateChanged;
-                ((DataUpdater)_smp.probe).OnDataUpdated -= probe_OnDataUpdated;
+                _smp.probe.OnDataUpdated -= probe_OnDataUpdated;
                 _smp.probe.OnNewMeasurementStatus -= probe_OnNewMeasurementStatus;
             }
             if (disposing && (components != null))

@@ -25,7 +25,7 @@ namespace Smp2Controls
             _smp = smp;
             _smp.comms.OnConnectionStateChanged += new EventHandler<ConnectionEventArgs>(comms_OnConnectionStateChanged);
             _smp.probe.OnNewMeasurementStatus += new Action<ReplyMeasureStatus>(probe_OnNewMeasurementStatus);
-            ((DataUpdater)_smp.system).OnDataUpdated += new Action<object>(system_OnDataUpdated);
+            _smp.system.OnDataUpdated += new Action<object>(system_OnDataUpdated);
             Click += new EventHandler(Button_Click);
             Disposed += new EventHandler(ButtonResetMaxHold_Disposed);
 
@@ -39,7 +39,7 @@ namespace Smp2Controls
         {
             _smp.comms.OnConnectionStateChanged -= new EventHandler<ConnectionEventArgs>(comms_OnConnectionStateChanged);
             _smp.probe.OnNewMeasurementStatus -= new Action<ReplyMeasureStatus>(probe_OnNewMeasurementStatus);
-            ((DataUpdater)_smp.system).OnDataUpdated -= new Action<object>(system_OnDataUpdated);
+            _smp.system.OnDataUpdated -= new Action<object>(system_OnDataUpdated);
         }
 
         private void SetUi(ReplyMeasureStatus measurement_status)

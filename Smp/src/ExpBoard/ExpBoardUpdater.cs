@@ -360,7 +360,7 @@ namespace Smp.ExpBoard
                     DebugUtils.Trace("ExpBoard Updater: error in transaction with updater.");
                     if (updater_reply != null && updater_reply.GetType().FullName == typeof(ExpBoardUpdaterReplyError).FullName)
                     {
-                        DebugUtils.Trace((string)(((ExpBoardUpdaterReplyError)updater_reply).msg));
+                        DebugUtils.Trace(((ExpBoardUpdaterReplyError)updater_reply).msg);
                     }
                 }
             }
