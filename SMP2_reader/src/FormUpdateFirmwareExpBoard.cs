@@ -120,7 +120,7 @@ namespace SMP2_reader
                 GuiUtils.SetProgressBarValue(progressBarWithColorTransfer, 0);
                 GuiUtils.SetText(labelExpBoardTransferProgress, "0%");
 
-                _smp.expansion_400k.updater.SetNewProgram(firmware_path, 4000000);
+                _smp.expansion_400k.updater.SetNewProgram(firmware_path, ExpansionBoard.DEFAULT_PRODUCTION_BAUDRATE);
                 // The counter advances only when a transfer actually starts, so an early return
                 // above does not use up a retry.
                 _counter += 1;

@@ -281,7 +281,7 @@ namespace SMP2_reader
         /// </summary>
         private void Main_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Alt && e.Control && (int)e.KeyCode == 68) //ctrl + alt + d, DEBUG
+            if (e.Alt && e.Control && e.KeyCode == Keys.D) //ctrl + alt + d, DEBUG
             {
                 _mode = UI.administration;
 
@@ -292,28 +292,28 @@ namespace SMP2_reader
             {
                 if (_answerLastStatus != null && _answerLastStatus.data_type == Probes.DataType.FREQUENTIAL)
                 {
-                    switch ((int)e.KeyCode)
+                    switch (e.KeyCode)
                     {
-                        case 37: //arrow left
+                        case Keys.Left:
                             _smp.keyboard.SendKey(Smp.Keyboard.Key.LEFT);
                             e.Handled = true;
                             break;
-                        case 38: //arrow up
+                        case Keys.Up:
                             _smp.keyboard.SendKey(Smp.Keyboard.Key.UP);
                             e.Handled = true;
                             break;
-                        case 39: //arrow right
+                        case Keys.Right:
                             _smp.keyboard.SendKey(Smp.Keyboard.Key.RIGHT);
                             e.Handled = true;
                             break;
-                        case 40: //arrow down
+                        case Keys.Down:
                             _smp.keyboard.SendKey(Smp.Keyboard.Key.DOWN);
                             e.Handled = true;
                             break;
                         // Ctrl+C stacks the live chart, the averaged spectrum if one is available,
                         // and the spectrogram if it is visible. They are placed vertically with a
                         // spacing of 20 and copied to the clipboard as one image.
-                        case 67: //ctrl + c
+                        case Keys.C: //ctrl + c
                             {
                                 List<Bitmap> v = new List<Bitmap>();
                                 using (MemoryStream ms = new MemoryStream())
@@ -350,14 +350,14 @@ namespace SMP2_reader
             }
             if (tabControlMain.SelectedTab.Name == "tabPageSnapshots")
             {
-                if (pictureBoxScreenshots.Image != null && (e.Control && (int)e.KeyCode == 67)) //ctrl + c
+                if (pictureBoxScreenshots.Image != null && (e.Control && e.KeyCode == Keys.C)) //ctrl + c
                 {
                     Clipboard.SetImage(pictureBoxScreenshots.Image);
                 }
             }
             if (tabControlMain.SelectedTab.Name == "tabPageMeasurement")
             {
-                if (_ItemMeasureSelectedIndex >= 0 && (e.Control && (int)e.KeyCode == 67)) //ctrl + c
+                if (_ItemMeasureSelectedIndex >= 0 && (e.Control && e.KeyCode == Keys.C)) //ctrl + c
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
@@ -390,7 +390,7 @@ namespace SMP2_reader
         /// </summary>
         private void listViewSnapshots_KeyUp(object sender, KeyEventArgs e)
         {
-            if ((e.KeyValue == 40 || e.KeyValue == 38) && (sender as ListView).SelectedItems.Count > 0)//Down and Up
+            if ((e.KeyValue == (int)Keys.Down || e.KeyValue == (int)Keys.Up) && (sender as ListView).SelectedItems.Count > 0)//Down and Up
             {
                 _lineSnapshotsSelected = (sender as ListView).SelectedItems[0].Index;
                 pictureBoxScreenshotsShowPicture();
@@ -462,7 +462,7 @@ namespace SMP2_reader
         /// starts the timer.
         /// </summary>
         void EnableLiveTimer() {
-            double period_ms = 1000;
+            double period_ms = TIMER_LIVE_SLOW_PERIOD_MS;
 
             // With no valid system info or no status yet, the period cannot be decided properly. A
             // recheck is scheduled after TIMER_LIVE_FAST_PERIOD_MS and the timer still starts with
@@ -477,7 +477,7 @@ namespace SMP2_reader
                 || (_answerLastStatus != null && _answerLastStatus.data_type == ProbeSpecs.Probes.DataType.TEMPORAL)
                 )
             {
-                period_ms = 500;
+                period_ms = TIMER_LIVE_FAST_PERIOD_MS;
             }
 
             // The interval is changed only when it differs, which avoids resetting the timer on

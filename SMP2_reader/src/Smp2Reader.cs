@@ -471,7 +471,7 @@ namespace SMP2_reader
 
             // The timer is created disabled. Live polling only starts when it is enabled
             // elsewhere, and the period given here is the starting value.
-            _timer_live = new Utils.PausableTimer(1000);
+            _timer_live = new Utils.PausableTimer(TIMER_LIVE_SLOW_PERIOD_MS);
             _timer_live.Elapsed += timerLive_Tick;
             _timer_live.Enabled = false;
         }
