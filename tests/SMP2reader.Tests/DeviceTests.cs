@@ -31,6 +31,15 @@ namespace SMP2reader.Tests
 
         public MeterStandIn() : this(null) { }
 
+        // The runner holds pool threads of its own (tests and their tasks run on them): on a two-core machine Mono's
+        // pool then starts with none free, and the program's workers and web requests wait for new ones.
+        static MeterStandIn()
+        {
+            int workers, io;
+            ThreadPool.GetMinThreads(out workers, out io);
+            ThreadPool.SetMinThreads(Math.Max(workers, 8), Math.Max(io, 8));
+        }
+
         /// <param name="probe">Serial of the probe the stand-in has connected; null: its default.</param>
         protected MeterStandIn(string probe)
         {
@@ -69,10 +78,10 @@ namespace SMP2reader.Tests
             var info = new ProcessStartInfo("dotnet", "\"" + _dll + "\" --port " + port + " --data \"" + data_dir + "\" " + options) {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             _process = Process.Start(info);
-            _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
-            _process.BeginOutputReadLine();
-            _process.BeginErrorReadLine();
+            // Read on own threads: Mono's BeginOutputReadLine holds a pool thread for the process's life, and two
+            // of them fill a two-core machine's pool, so that the program's web requests and workers wait.
+            foreach (StreamReader reader in new[] { _process.StandardOutput, _process.StandardError })
+                new Thread(() => { string line; while ((line = reader.ReadLine()) != null) lock (_output) _output.AppendLine(line); }) { IsBackground = true }.Start();
             var up = Stopwatch.StartNew();
             while (!Accepts()) {
                 Assert.True(!_process.HasExited && up.ElapsedMilliseconds < 30000, "stand-in did not start: " + output);
