@@ -228,7 +228,11 @@ namespace SMP2reader.Tests
             };
             form.GetType().GetField("backgroundWorkerHTTPrequest", Private).SetValue(form, worker);
             Task click = Task.Run(() => Call(form, "buttonCCSendControlCenter_Click", null, EventArgs.Empty));
-            bool finished = click.Wait(20000) && done.WaitOne(20000);
+            // The UI thread's messages run meanwhile, as the program's loop runs during a send: the click's
+            // Invoke calls and what Mono posts to the form's thread need them.
+            for (var sw = Stopwatch.StartNew(); !(click.IsCompleted && done.WaitOne(0)) && sw.ElapsedMilliseconds < 40000; Thread.Sleep(50))
+                Application.DoEvents();
+            bool finished = click.IsCompleted && done.WaitOne(0);
             if (!finished)                                            // frees held connections so the click ends, not in a message box
             {
                 ServicePointManager.FindServicePoint(new Uri(AppSettings.Default.Control_server_path)).CloseConnectionGroup(null);
