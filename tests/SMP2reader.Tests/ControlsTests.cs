@@ -107,7 +107,8 @@ namespace SMP2reader.Tests
 
             not_connected.PerformClick();
             Assert.Equal(Probes.SensorState.NOT_CONNECTED, changed);
-            Assert.True(not_connected.Checked && !connected.Checked);
+            // The probe's periodic data update also sets the buttons, and one read before the change may land first.
+            WaitFor(() => not_connected.Checked && !connected.Checked, 5000, "the buttons do not show the input");
         }
 
         private bool Query(string sql)
