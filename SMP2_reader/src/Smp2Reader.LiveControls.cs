@@ -493,7 +493,8 @@ namespace SMP2_reader
 
         /// <summary>
         /// As with limits, only a click on the selected row sends the unit. The conf-changed report
-        /// follows SetUnitE. The live timer is re-enabled even when no unit was sent.
+        /// is sent when SetUnitE completes, since each runs on its own thread and the meter must
+        /// reload the unit already written. The live timer is re-enabled even when no unit was sent.
         /// </summary>
         private void listBoxUnits_MouseDown(object sender, MouseEventArgs e)
         {
@@ -503,8 +504,7 @@ namespace SMP2_reader
                 {
                     if (_smp.comms.is_connected)
                     {
-                        _smp.user_data.SetUnitE(listBoxUnits.SelectedIndex, null);
-                        _smp.user_data.ReportMeasureConfChanged(null);
+                        _smp.user_data.SetUnitE(listBoxUnits.SelectedIndex, (s, args) => _smp.user_data.ReportMeasureConfChanged(null));
                     }
                 }
             }
