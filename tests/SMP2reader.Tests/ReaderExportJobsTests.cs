@@ -12,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -112,6 +113,9 @@ namespace SMP2reader.Tests
                     e => new StreamReader(e.Open()).ReadToEnd().Contains(source));
         }
 
+        /// <summary>The requests the maps stand-in logged, for a failure's message.</summary>
+        private static readonly StringBuilder _maps_log = new StringBuilder();
+
         /// <summary>Starts the maps stand-in on a free loopback port and points GeoLoc at it, as the README's start does.</summary>
         private static Process StartMaps()
         {
@@ -120,8 +124,11 @@ namespace SMP2reader.Tests
             Process maps = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + port) { UseShellExecute = false, RedirectStandardOutput = true });
             Assert.True(maps.StandardOutput.ReadLine().StartsWith("maps service on"));
             Environment.SetEnvironmentVariable("MAPS_SERVICE_URL", "http://127.0.0.1:" + port);
+            new Thread(() => { for (string line; (line = maps.StandardOutput.ReadLine()) != null; ) lock (_maps_log) _maps_log.AppendLine(line); }) { IsBackground = true }.Start();
             return maps;
         }
+
+        private static string MapsLog() { lock (_maps_log) return " (the maps stand-in logged: " + _maps_log + ")"; }
 
         [Fact]
         public void ExportToExcel_WritesOneWorkbookPerMeasurement_AndSeveralIntoOneWithSummary()
@@ -152,7 +159,7 @@ namespace SMP2reader.Tests
                 using (var wb = new XLWorkbook(file))
                 {
                     AssertMeasurementSheet(file, wb.Worksheet("Report"), Name(items[i]), tables[items[i].Index], i == 1);
-                    Assert.True(i == 1 || wb.Worksheet("Report").Pictures.Any(p => p.OriginalWidth == 180 && p.OriginalHeight == 180), "no map");
+                    Assert.True(i == 1 || wb.Worksheet("Report").Pictures.Any(p => p.OriginalWidth == 180 && p.OriginalHeight == 180), "no map" + MapsLog());
                     if (i == 0)                                                   // y stays under its title after the missing x
                         Assert.Equal((double)tables[items[0].Index].Rows[0]["y"],
                             wb.Worksheet("Report").Row(80).CellsUsed().Single(c => c.GetString() == "y").CellBelow().GetDouble());
@@ -266,6 +273,7 @@ namespace SMP2reader.Tests
                 form.gmapDrag("(41.3874, 2.1686)");                  // what the map page reports when the marker is placed
                 Call(form, "buttonCCSearchAddress_Click", null, EventArgs.Empty);   // "Find address" fills street and city
                 for (int t = 0; t < 200 && Field<TextBox>(form, "textBoxCCCity").Text == ""; t++) { Application.DoEvents(); Thread.Sleep(50); }
+                Assert.True(Field<TextBox>(form, "textBoxCCCity").Text != "", "no address found" + MapsLog());   // else Send stops at a message box
                 Field<PictureBox>(form, "pictureBoxControlCenter").ImageLocation = picture;
 
                 Assert.Equal("DEVICE NOT EXIST", Send(form));
